@@ -1,0 +1,6 @@
+namespace QuickBuild.Prototyping.Controller.ToolChain
+{
+    class ToolChainUtils
+    {
+    }
+}

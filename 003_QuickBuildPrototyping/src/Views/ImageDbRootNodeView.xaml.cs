@@ -1,0 +1,18 @@
+using System.Windows.Controls;
+using QuickBuild.Prototyping.Controller.ImageDb;
+using QuickBuild.Prototyping.ViewModels;
+using ReactiveUI;
+
+namespace QuickBuild.Prototyping.Views
+{
+    public partial class ImageDbRootNodeView : RootNodeViewBase<ImageDbRootNode>
+    {
+        /// <summary>
+        /// Public, unlike the other root node views; its XAML holds only an empty grid.
+        /// </summary>
+        public ImageDbRootNodeView()
+        {
+            InitializeComponent();
+        }
+    }
+}
