@@ -2,7 +2,7 @@ using Cognex.Desktop.Tools.Docking;
 using Cognex.Desktop.Tools.Menu;
 using QuickBuild.Services;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using System.Reactive.Linq;
 using System.Windows.Input;
 using System.Windows.Media;
@@ -13,7 +13,7 @@ namespace QuickBuild.Workspace.AppMenu
     /// The menu entry is visible, and its command is set, only while the current document is of
     /// type T; otherwise Execute is null.
     /// </summary>
-    public abstract class DocumentActionBase<T> : ReactiveObject, IMenuAction where T : IDocumentViewModel
+    public abstract partial class DocumentActionBase<T> : ReactiveObject, IMenuAction where T : IDocumentViewModel
     {
         protected DocumentActionBase(IDocumentService documentService)
         {
@@ -21,28 +21,29 @@ namespace QuickBuild.Workspace.AppMenu
             // visibility and rebuilds the command for the new document.
             documentService.WhenAnyValue(x => x.CurrentDocument)
                 .Select(x => x is T)
-                .ToPropertyEx(this, x => x.IsVisible);
+                .ToProperty(this, x => x.IsVisible, out _isVisible);
 
             documentService.WhenAnyValue(x => x.CurrentDocument)
                 .Select(x => x is T document ? GetCommand(document) : null)
-                .ToPropertyEx(this, x => x.Execute);
+                .ToProperty(this, x => x.Execute, out _execute);
         }
 
         protected abstract ICommand GetCommand(T documentViewModel);
 
-        [ObservableAsProperty]
-        public ICommand Execute { get; }
+        private readonly ObservableAsPropertyHelper<ICommand> _execute;
+        private readonly ObservableAsPropertyHelper<bool> _isVisible;
 
-        [ObservableAsProperty]   
-        public bool IsVisible { get; }
+        public ICommand Execute => _execute.Value;
 
-        [Reactive] public ActionType ActionType { get; protected set; }
-        [Reactive] public string DisplayName { get; protected set; }
-        [Reactive] public KeyGesture Gesture { get; protected set; }
-        [Reactive] public ImageSource Image { get; protected set; }
-        [Reactive] public bool IsChecked { get; protected set; }
-        [Reactive] public double Order { get; protected set; }
-        [Reactive] public string Path { get; protected set; }
-        [Reactive] public string ToolTip { get; protected set; }
+        public bool IsVisible => _isVisible.Value;
+
+        [Reactive] public partial ActionType ActionType { get; protected set; }
+        [Reactive] public partial string DisplayName { get; protected set; }
+        [Reactive] public partial KeyGesture Gesture { get; protected set; }
+        [Reactive] public partial ImageSource Image { get; protected set; }
+        [Reactive] public partial bool IsChecked { get; protected set; }
+        [Reactive] public partial double Order { get; protected set; }
+        [Reactive] public partial string Path { get; protected set; }
+        [Reactive] public partial string ToolTip { get; protected set; }
     }
 }

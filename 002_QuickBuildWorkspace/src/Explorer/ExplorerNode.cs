@@ -12,7 +12,7 @@ using DynamicData.Binding;
 using QuickBuild.Services;
 using QuickBuild.Services.Implementation;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Workspace.Explorer
 {
@@ -20,11 +20,14 @@ namespace QuickBuild.Workspace.Explorer
     /// Base for every explorer tree node. Children live in a SourceList; Children is the bound view
     /// of it, and FilteredChildren is the visible subset, sorted by name or by creation order.
     /// </summary>
-    public abstract class ExplorerNode : ReactiveUI.ReactiveObject, IExplorerNode
+    public abstract partial class ExplorerNode : ReactiveUI.ReactiveObject, IExplorerNode
     {
         private static int _nodeCount = 0;
         private static object _locker = new object();
         private const string RootNodeOrderingInfoKey = "RootNodeOrdering";
+
+        public static readonly System.Windows.Media.Geometry ExclamationMarkGeometry =
+            System.Windows.Media.Geometry.Parse("M5,0 L7,0 L6.6,9 L5.4,9 Z M6,10.5 A1,1 0 1 1 6,12.5 A1,1 0 1 1 6,10.5 Z");
 
         protected readonly System.Reactive.Disposables.CompositeDisposable _disposables = new System.Reactive.Disposables.CompositeDisposable();
         private readonly ReadOnlyObservableCollection<IExplorerNode> _nodes;
@@ -128,10 +131,10 @@ namespace QuickBuild.Workspace.Explorer
             _appUI.LocalizationService.LocalizationChanged += OnLocalizationChanged;
         }
 
-        [Reactive] public string Description { get; protected set; }
-        [Reactive] public System.Windows.Media.ImageSource Icon { get; protected set; }
-        [Reactive] public bool IsDraggable { get; protected set; }
-        [Reactive] public bool IsEditing { get; set; }
+        [Reactive] public partial string Description { get; protected set; }
+        [Reactive] public partial System.Windows.Media.ImageSource Icon { get; protected set; }
+        [Reactive] public partial bool IsDraggable { get; protected set; }
+        [Reactive] public partial bool IsEditing { get; set; }
 
         public ReadOnlyObservableCollection<IExplorerNode> Children => _nodes;
         public ReadOnlyObservableCollection<IExplorerNode> FilteredChildren => _filteredChildren;
@@ -165,18 +168,18 @@ namespace QuickBuild.Workspace.Explorer
             OnRemovedChild(child);
         }
 
-        [Reactive] public System.Windows.Input.ICommand Execute { get; protected set; }
-        [Reactive] public System.Windows.Input.ICommand Remove { get; protected set; }
-        [Reactive] public string Name { get; set; }
-        [Reactive] public string EditingText { get; set; }
-        [Reactive] public IExplorerNode Parent { get; set; }
-        [Reactive] public bool IsExpanded { get; set; }
-        [Reactive] public bool IsSelected { get; set; }
-        [Reactive] public string SearchText { get; set; }
-        [Reactive] public FilteredState FilteredState { get; private set; }
-        [Reactive] public bool NameContainsSearchText { get; private set; }
-        [Reactive] public bool IsOrderedAscending { get; set; }
-        [Reactive] public bool IsRelatedDocumentActive { get; set; }
+        [Reactive] public partial System.Windows.Input.ICommand Execute { get; protected set; }
+        [Reactive] public partial System.Windows.Input.ICommand Remove { get; protected set; }
+        [Reactive] public partial string Name { get; set; }
+        [Reactive] public partial string EditingText { get; set; }
+        [Reactive] public partial IExplorerNode Parent { get; set; }
+        [Reactive] public partial bool IsExpanded { get; set; }
+        [Reactive] public partial bool IsSelected { get; set; }
+        [Reactive] public partial string SearchText { get; set; }
+        [Reactive] public partial FilteredState FilteredState { get; private set; }
+        [Reactive] public partial bool NameContainsSearchText { get; private set; }
+        [Reactive] public partial bool IsOrderedAscending { get; set; }
+        [Reactive] public partial bool IsRelatedDocumentActive { get; set; }
         public bool IsChildrenOfAnyLevelActive => this.Children?.Any(x => x.IsRelatedDocumentActive || x.IsChildrenOfAnyLevelActive) == true;
 
         public void Dispose()

@@ -5,14 +5,14 @@ using System.Windows.Input;
 
 namespace QuickBuild.Workspace.Explorer
 {
-    public interface IExplorerNode : IReactiveNotifyPropertyChanged<IReactiveObject>, IHandleObservableErrors
+    public interface IExplorerNode : IReactiveNotifyPropertyChanged<IReactiveObject>, IHandleObservableErrors, IReactiveObject
     {
         /// <summary>
         /// Gets the child nodes
         /// </summary>
         ReadOnlyObservableCollection<IExplorerNode> Children { get; }
         /// <summary>
-        /// The view binds OrderedFilteredChildren, not this property.
+        /// The children the view shows: those the search keeps, in the node's order.
         /// </summary>
         ReadOnlyObservableCollection<IExplorerNode> FilteredChildren { get; }
 

@@ -5,7 +5,7 @@ namespace QuickBuild.Workspace.Explorer
     /// </summary>
     public interface IRenameExplorerNode
     {
-        string Name { get; set; }
+        string Name { set; }
 
         bool IsEditing { get; set; }
     }

@@ -10,14 +10,14 @@ using DynamicData.Binding;
 using QuickBuild.Services;
 using QuickBuild.Workspace.Properties;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Workspace.Internal {
     /// <summary>
     /// Drives every IWorkspaceService through new, load and save, and keeps the recent list and
     /// window title in step with WorkspacePath.
     /// </summary>
-    public class WorkspaceController : ReactiveObject, IWorkspace {
+    public partial class WorkspaceController : ReactiveObject, IWorkspace {
 
         const string WorkspaceListKey = "RecentWorkspaces";
         
@@ -54,7 +54,7 @@ namespace QuickBuild.Workspace.Internal {
         public ReadOnlyObservableCollection<RecentWorkspaceInfo> RecentWorkspaces => _recentlyLoadedView;
 
         [Reactive]
-        public string WorkspacePath { get; private set; }
+        public partial string WorkspacePath { get; private set; }
 
         public async Task Load(string workspacePath) {
             // Every service must accept the path before any loads; the first refusal shows an

@@ -48,6 +48,15 @@ namespace QuickBuild.Workspace.Properties {
         }
         
         /// <summary>
+        ///   Looks up a localized string similar to Search workspace.
+        /// </summary>
+        public static string ClearSearchTextBoxTag {
+            get {
+                return ResourceManager.GetString("ClearSearchTextBoxTag", resourceCulture);
+            }
+        }
+        
+        /// <summary>
         ///   Looks up a localized string similar to Failed to load workspace.
         /// </summary>
         public static string FailedToLoadWorkspaceMessage {

@@ -2,14 +2,14 @@ using System;
 using Cognex.Desktop.Tools.Docking;
 using Cognex.Vision.Acquisition;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Prototyping.Services
 {
     /// <summary>
     /// Runtime state of one camera, observable by the UI through ReactiveUI.
     /// </summary>
-    public class CameraInfo : ReactiveObject, ICameraInfo, IDocumentController
+    public partial class CameraInfo : ReactiveObject, ICameraInfo, IDocumentController
     {
         public CameraInfo(ICamerasService parent, Guid id, IAcqFifo acqFifo, string model, string name, string serialNumber, string interfaceName,
             bool isConnected, Guid? filmstripSourceId = null, string savedFileName = null)
@@ -40,7 +40,7 @@ namespace QuickBuild.Prototyping.Services
         /// changes.
         /// </summary>
         [Reactive]
-        public bool IsConnected { get; set; }
+        public partial bool IsConnected { get; set; }
         public string Model { get; }
 
         public string SerialNumber { get; }
@@ -48,7 +48,7 @@ namespace QuickBuild.Prototyping.Services
         public string InterfaceName { get; }
 
         [Reactive]
-        public string Name { get; set; }
+        public partial string Name { get; set; }
 
         public bool IsLoaded { get; }
 

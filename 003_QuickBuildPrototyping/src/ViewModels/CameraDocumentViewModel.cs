@@ -26,11 +26,11 @@ using QuickBuild.Prototyping.ViewModels.Filmstrip.ImageDb;
 using QuickBuild.Services;
 using QuickBuild.Services.Utils;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Prototyping.ViewModels
 {
-    internal class CameraDocumentViewModel : DocumentViewModel
+    internal partial class CameraDocumentViewModel : DocumentViewModel
     {
         private readonly ICamerasService _camerasService;
         private readonly ICameraInfo _cameraInfo;
@@ -253,10 +253,10 @@ namespace QuickBuild.Prototyping.ViewModels
         public IViewModelFactory ViewModelFactory { get; } = new ImageDbViewModelFactory();
 
         [Reactive]
-        public bool IsRecording { get; set; }
+        public partial bool IsRecording { get; set; }
 
         [Reactive]
-        public IImage LastAcquisition { get; set; }
+        public partial IImage LastAcquisition { get; set; }
 
         public ICommand Acquire { get; }
 
@@ -284,7 +284,7 @@ namespace QuickBuild.Prototyping.ViewModels
         /// Name follows the controller's renames, Id is fixed at construction, and Path is read
         /// live.
         /// </summary>
-        public class ExistingFilmstripSource : ReactiveObject, IFilmstripSource, IDisposable
+        public partial class ExistingFilmstripSource : ReactiveObject, IFilmstripSource, IDisposable
         {
             private readonly IImageDbController _idbc;
 
@@ -308,7 +308,7 @@ namespace QuickBuild.Prototyping.ViewModels
             }
 
             [Reactive]
-            public string Name { get; private set; }
+            public partial string Name { get; private set; }
 
             public Guid Id { get; }
             public string Path => _idbc.Path;
@@ -342,7 +342,7 @@ namespace QuickBuild.Prototyping.ViewModels
         }
 
         [Reactive]
-        public bool IsNotNewFilmstripSource { get; set; }
+        public partial bool IsNotNewFilmstripSource { get; set; }
 
         private CameraFilmstripSubject CreateNewSubject()
         {

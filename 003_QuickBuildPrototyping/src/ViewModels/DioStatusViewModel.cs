@@ -6,7 +6,7 @@ using DynamicData;
 using DynamicData.Binding;
 using QuickBuild.Prototyping.Services;
 using QuickBuild.Services.Dialog;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using System.Reactive.Concurrency;
 using System.Reactive.Disposables;
 using System.Reactive.Linq;
@@ -17,7 +17,7 @@ namespace QuickBuild.Prototyping.ViewModels
     /// Dialog that polls the communication card every 100 ms and republishes the input and output
     /// line states as fresh lists.
     /// </summary>
-    public class DioStatusViewModel : DialogViewModelBase, IDisposable
+    public partial class DioStatusViewModel : DialogViewModelBase, IDisposable
     {
         private ICommsService _commsService;
         private  CompositeDisposable _disposables = new CompositeDisposable();
@@ -106,16 +106,16 @@ namespace QuickBuild.Prototyping.ViewModels
         }
         
         [Reactive]
-        public bool InputBankVisible { get; private set; }
+        public partial bool InputBankVisible { get; private set; }
         
         [Reactive]
-        public bool OutputBankVisible { get; private set; }
+        public partial bool OutputBankVisible { get; private set; }
         
         [Reactive]
-        public List<DioStatus> InputBankStates { get; private set; }
+        public partial List<DioStatus> InputBankStates { get; private set; }
         
         [Reactive]
-        public List<DioStatus> OutputBankStates { get; private set; }
+        public partial List<DioStatus> OutputBankStates { get; private set; }
 
         public string SerialNumber => _commsService.SerialNumber;
         

@@ -6,14 +6,14 @@ using QuickBuild.Prototyping.Services.ImageDb;
 using QuickBuild.Services;
 using QuickBuild.Services.Dialog;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Prototyping.ViewModels
 {
     /// <summary>
     /// Dialog for choosing a folder or a single image file to open as a database.
     /// </summary>
-    public sealed class OpenImageDbViewModel : DialogViewModelBase, IDisposable
+    public sealed partial class OpenImageDbViewModel : DialogViewModelBase, IDisposable
     {
         private CompositeDisposable _disposables = new CompositeDisposable();
         
@@ -50,7 +50,7 @@ namespace QuickBuild.Prototyping.ViewModels
         }
 
         [Reactive]
-        public string SelectedImageDatabase { get; set; }
+        public partial string SelectedImageDatabase { get; set; }
         
         public System.Windows.Input.ICommand SelectDirectory { get; }
         

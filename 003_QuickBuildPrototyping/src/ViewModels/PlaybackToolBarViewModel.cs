@@ -7,7 +7,7 @@ using Cognex.Filmstrip.Commands;
 using DynamicData;
 using DynamicData.Binding;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Prototyping.ViewModels
 {
@@ -15,7 +15,7 @@ namespace QuickBuild.Prototyping.ViewModels
     /// Toolbar state for playback: navigation commands, looping, playing flag and a delay exposed
     /// as decimal for numeric editors.
     /// </summary>
-    public sealed class PlaybackToolBarViewModel : ReactiveObject, IDisposable
+    public sealed partial class PlaybackToolBarViewModel : ReactiveObject, IDisposable
     {
         private CompositeDisposable _controllerSubscriptions;
         private IDisposable _aquisitionSourcesChangedSuscription;
@@ -29,34 +29,34 @@ namespace QuickBuild.Prototyping.ViewModels
         }
 
         [Reactive]
-        public Controller Controller { get; set; }
+        public partial Controller Controller { get; set; }
 
         [Reactive]
-        public ICommand PlayFromCurrent { get; private set; }
+        public partial ICommand PlayFromCurrent { get; private set; }
 
         [Reactive]
-        public ICommand PlayFirst { get; private set; }
+        public partial ICommand PlayFirst { get; private set; }
 
         [Reactive]
-        public ICommand PlayPrevious { get; private set; }
+        public partial ICommand PlayPrevious { get; private set; }
 
         [Reactive]
-        public ICommand PlayNext { get; private set; }
+        public partial ICommand PlayNext { get; private set; }
 
         [Reactive]
-        public ICommand PlayLast { get; private set; }
+        public partial ICommand PlayLast { get; private set; }
 
         [Reactive]
-        public ICommand ReplayFrame { get; private set; }
+        public partial ICommand ReplayFrame { get; private set; }
 
         [Reactive]
-        public ICommand ToggleLooping { get; private set; }
+        public partial ICommand ToggleLooping { get; private set; }
 
         [Reactive]
-        public ICommand StopPlaying { get; private set; }
+        public partial ICommand StopPlaying { get; private set; }
 
         [Reactive]
-        public bool IsPlaying { get; private set; }
+        public partial bool IsPlaying { get; private set; }
 
         /// <summary>
         /// Mirrors Controller.PlaybackDelay as decimal; with no Controller it reads 0 and writes

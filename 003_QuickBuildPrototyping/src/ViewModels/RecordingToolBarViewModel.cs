@@ -7,7 +7,7 @@ using Cognex.Filmstrip.Commands;
 using DynamicData;
 using DynamicData.Binding;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Prototyping.ViewModels
 {
@@ -15,7 +15,7 @@ namespace QuickBuild.Prototyping.ViewModels
     /// Toolbar state for recording. Follows Controller, its State and the Subject's acquisition
     /// sources so the toggle command's availability is requeried when any of them changes.
     /// </summary>
-    public class RecordingToolBarViewModel : ReactiveObject, IDisposable
+    public partial class RecordingToolBarViewModel : ReactiveObject, IDisposable
     {
         private CompositeDisposable _controllerSubscriptions;
         private IDisposable _propertyChangedSubscription = new CompositeDisposable();
@@ -31,13 +31,13 @@ namespace QuickBuild.Prototyping.ViewModels
         }
 
         [Reactive]
-        public Controller Controller { get; set; }
+        public partial Controller Controller { get; set; }
 
         [Reactive]
-        public ICommand ToggleRecording { get; private set; }
+        public partial ICommand ToggleRecording { get; private set; }
 
         [Reactive]
-        public bool IsRecording { get; private set; }
+        public partial bool IsRecording { get; private set; }
 
         public void Dispose()
         {

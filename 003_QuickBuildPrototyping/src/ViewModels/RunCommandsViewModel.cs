@@ -7,14 +7,14 @@ using QuickBuild.Prototyping.Controller.ToolChain;
 using QuickBuild.Prototyping.Properties; 
 using QuickBuild.Services.Utils; 
 using ReactiveUI; 
-using ReactiveUI.Fody.Helpers; 
+using ReactiveUI.SourceGenerators; 
 using A = System.Reactive.Linq.Observable;
 namespace QuickBuild.Prototyping.ViewModels {
     /// <summary>
     /// Shows exactly one of three run buttons at a time, driven by the selected command and by the
     /// continuous start and stop commands.
     /// </summary>
-    public class RunCommandsViewModel : ReactiveObject, IDisposable {
+    public partial class RunCommandsViewModel : ReactiveObject, IDisposable {
         CompositeDisposable _disposables = new CompositeDisposable();
         RunCommandModel _selectedCommand;
         public RunCommandsViewModel(ReactiveCommand<Unit, Unit> run, ReactiveCommand<Unit, Unit> startContinuous, ReactiveCommand<Unit, Unit> stopContinuous, IToolChainController controller) {
@@ -85,13 +85,13 @@ namespace QuickBuild.Prototyping.ViewModels {
             }
         }
         [Reactive]
-        public RunCommandModel[] Commands { get; set; }
+        public partial RunCommandModel[] Commands { get; set; }
         [Reactive]
-        public Visibility RunCommandVisibility { get; set; }
+        public partial Visibility RunCommandVisibility { get; set; }
         [Reactive]
-        public Visibility StartContinuousCommandVisibility { get; set; }
+        public partial Visibility StartContinuousCommandVisibility { get; set; }
         [Reactive]
-        public Visibility StopContinuousCommandVisibility { get; set; }
+        public partial Visibility StopContinuousCommandVisibility { get; set; }
         public void Dispose() {
             _disposables?.Dispose();
         }

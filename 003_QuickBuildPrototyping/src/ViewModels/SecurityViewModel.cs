@@ -5,7 +5,7 @@ using QuickBuild.Prototyping.Services;
 using QuickBuild.Prototyping.Properties; 
 using QuickBuild.Services; 
 using ReactiveUI; 
-using ReactiveUI.Fody.Helpers; 
+using ReactiveUI.SourceGenerators; 
 using A = System.Reactive.Linq.Observable;
 namespace QuickBuild.Prototyping.ViewModels {
     /// <summary>
@@ -13,7 +13,7 @@ namespace QuickBuild.Prototyping.ViewModels {
     /// </summary>
     [Export(typeof(SecurityViewModel))]
     [Shared]
-    public class SecurityViewModel : ReactiveObject, ISecurityService {
+    public partial class SecurityViewModel : ReactiveObject, ISecurityService {
         readonly ISecurityInitializer _securityInitializer;
         System.IDisposable _securityInitializationSubscription;
         IBusyIndicatorService _busyIndicator;
@@ -24,9 +24,9 @@ namespace QuickBuild.Prototyping.ViewModels {
             this._securityInitializer = securityInitializer;
         }
         [Reactive]
-        public bool SecurityPending { get; protected set; }
+        public partial bool SecurityPending { get; protected set; }
         [Reactive]
-        public bool SecurityInitialized { get; protected set; }
+        public partial bool SecurityInitialized { get; protected set; }
         public void Initialize(IBusyIndicatorService busyIndicator) {
             _busyIndicator = busyIndicator;
             // Repeated calls after completion neither show the busy message nor start setup again.

@@ -15,17 +15,17 @@ using QuickBuild.Prototyping.Properties;
 using QuickBuild.Services; 
 using QuickBuild.Services.Utils; 
 using ReactiveUI; 
-using ReactiveUI.Fody.Helpers; 
+using ReactiveUI.SourceGenerators; 
 using A = System.Reactive.Linq.Observable;
 namespace QuickBuild.Prototyping.ViewModels {
     /// <summary>
     /// A dockable document for a nested tool block. It follows the controller's continuous state
     /// and keeps its title, tooltip and id in step with the block and its root.
     /// </summary>
-    public class SubToolBlockDocumentViewModel : DocumentViewModel, ISubToolBlockDocumentViewModel {
+    public partial class SubToolBlockDocumentViewModel : DocumentViewModel, ISubToolBlockDocumentViewModel {
         public ToolBlock ToolBlock { get; private set; }
         [Reactive]
-        public bool IsRunningContinuously { get; set; }
+        public partial bool IsRunningContinuously { get; set; }
         public ReactiveCommand<Unit, Unit> Rerun { get; }
         public ReactiveCommand<Unit, Unit> ShowScriptEditor { get; set; }
         public ReactiveCommand<Unit, Unit> ShowObjectEditor { get; set; }

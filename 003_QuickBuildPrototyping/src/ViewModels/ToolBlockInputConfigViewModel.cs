@@ -11,7 +11,7 @@ using QuickBuild.Prototyping.Controller;
 using QuickBuild.Prototyping.Controller.ImageSource;
 using QuickBuild.Prototyping.Controller.ToolChain;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Prototyping.ViewModels
 {
@@ -19,7 +19,7 @@ namespace QuickBuild.Prototyping.ViewModels
     /// One image input pin of the tool chain and the image source chosen for it. Name follows the
     /// pin's name.
     /// </summary>
-    public class ToolBlockInputConfig : ReactiveObject, IDisposable
+    public partial class ToolBlockInputConfig : ReactiveObject, IDisposable
     {
         private readonly IImageSourceProvider _imageSourceProvider;
         private readonly ToolChainPin _pin;
@@ -55,7 +55,7 @@ namespace QuickBuild.Prototyping.ViewModels
         }
 
         [Reactive]
-        public string Name { get; set; }
+        public partial string Name { get; set; }
 
         /// <summary>
         /// SourceId is derived from SourceInfo. Setting it looks up the info, and null clears the
@@ -67,7 +67,7 @@ namespace QuickBuild.Prototyping.ViewModels
             set => SourceInfo = value == null ? null : _imageSourceProvider.GetImageSourceInfo(value.Value);
         }
 
-        [Reactive] public ImageSourceInfo SourceInfo { get; set; }
+        [Reactive] public partial ImageSourceInfo SourceInfo { get; set; }
 
         public void Dispose()
         {

@@ -4,7 +4,7 @@ using Cognex.Desktop.Tools.Docking;
 using Cognex.Vision;
 using DynamicData.Binding;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using Splat;
 using QuickBuild.Prototyping.Services.ImageDb;
 
@@ -14,7 +14,7 @@ namespace QuickBuild.Prototyping.Controller.ImageDb
     /// Wraps one IImageDb for the UI. It copies the database's name and state into one
     /// ImageDbStreamInfo per stream, and it blocks on the database's async calls.
     /// </summary>
-    public class ImageDbController : ReactiveObject, IImageDbController
+    public partial class ImageDbController : ReactiveObject, IImageDbController
     {
         private readonly IImageDb _imageDb;
 
@@ -80,7 +80,7 @@ namespace QuickBuild.Prototyping.Controller.ImageDb
         public IImageDb ImageDb => _imageDb;
 
         [Reactive]
-        public string Name { get; set; }
+        public partial string Name { get; set; }
         public string Path => _imageDb.SourcePath;
         public ImageDbInfo Info => _imageDb.DbInfo;
         public ImageDbState State => _imageDb.State;

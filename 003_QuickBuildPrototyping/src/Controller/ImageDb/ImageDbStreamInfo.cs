@@ -1,6 +1,6 @@
 using System;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 using QuickBuild.Prototyping.Services.ImageDb;
 
 namespace QuickBuild.Prototyping.Controller.ImageDb
@@ -9,19 +9,19 @@ namespace QuickBuild.Prototyping.Controller.ImageDb
     /// One row per stream of an open database. DatabaseId and StreamId raise no change
     /// notifications.
     /// </summary>
-    public class ImageDbStreamInfo : ReactiveObject
+    public partial class ImageDbStreamInfo : ReactiveObject
     {
         [Reactive]
-        public string DatabaseName { get; set; }
+        public partial string DatabaseName { get; set; }
 
         public Guid DatabaseId { get; set; }
 
         [Reactive]
-        public string StreamName { get; set; }
+        public partial string StreamName { get; set; }
 
         public int StreamId { get; set; }
 
         [Reactive]
-        public ImageDbState State { get; set; }
+        public partial ImageDbState State { get; set; }
     }
 }

@@ -6,7 +6,7 @@ using QuickBuild.Prototyping.Services;
 using QuickBuild.Prototyping.Services.ImageDb;
 using QuickBuild.Services.Utils;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Prototyping.Controller.ImageSource
 {
@@ -14,7 +14,7 @@ namespace QuickBuild.Prototyping.Controller.ImageSource
     /// One selectable source: a camera, or one stream of an image database. Identity is SourceId
     /// plus StreamId only; name, state and icon do not affect equality.
     /// </summary>
-    public class ImageSourceInfo : ReactiveObject
+    public partial class ImageSourceInfo : ReactiveObject
     {
         public ImageSourceInfo()
         {
@@ -111,7 +111,7 @@ namespace QuickBuild.Prototyping.Controller.ImageSource
         }
 
         [Reactive]
-        public string Source { get; set; }
+        public partial string Source { get; set; }
 
         public Guid SourceId { get; set; }
         public string Stream { get; set; }
@@ -121,7 +121,7 @@ namespace QuickBuild.Prototyping.Controller.ImageSource
         public ImageSourceType SourceType { get; set; }
 
         [Reactive]
-        public BitmapSource Icon { get; set; }
+        public partial BitmapSource Icon { get; set; }
 
         public override bool Equals(object obj) => obj is ImageSourceInfo item && Equals(item);
 

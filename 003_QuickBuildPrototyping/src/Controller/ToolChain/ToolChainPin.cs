@@ -1,7 +1,7 @@
 using System;
 using Cognex.Vision;
 using Cognex.Vision.Implementation;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Prototyping.Controller.ToolChain
 {
@@ -9,7 +9,7 @@ namespace QuickBuild.Prototyping.Controller.ToolChain
     /// Mirrors a ToolPin's name as a reactive property. Dispose detaches the Changed handler so the
     /// pin no longer updates this object.
     /// </summary>
-    public class ToolChainPin : ReactiveUI.ReactiveObject, IDisposable
+    public partial class ToolChainPin : ReactiveUI.ReactiveObject, IDisposable
     {
         private ToolPin _toolPin;
 
@@ -32,10 +32,10 @@ namespace QuickBuild.Prototyping.Controller.ToolChain
         }
 
         [Reactive]
-        public string Name { get; set; }
+        public partial string Name { get; set; }
 
         [Reactive]
-        public string Type { get; set; }
+        public partial string Type { get; set; }
 
         public void Dispose()
         {

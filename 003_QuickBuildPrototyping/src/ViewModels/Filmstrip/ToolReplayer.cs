@@ -8,7 +8,7 @@ using Cognex.Filmstrip.Frame;
 using Cognex.Vision;
 using Cognex.Vision.Implementation;
 using ReactiveUI;
-using ReactiveUI.Fody.Helpers;
+using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Prototyping.ViewModels.Filmstrip
 {
@@ -16,14 +16,14 @@ namespace QuickBuild.Prototyping.ViewModels.Filmstrip
     /// Replays recorded frames through one tool by loading each burst's image into the tool input
     /// pin with the same name, then running the tool.
     /// </summary>
-    class ToolReplayer : ReactiveObject, IReplayer
+    partial class ToolReplayer : ReactiveObject, IReplayer
     {
 		private readonly ITool _tool;
         private CancellationTokenSource _cancellationTokenSource;
         private const string CognexOmxIImageTypeName = "Cognex::Vision::IImage";
         
         #region IReplayer properties and events
-        [Reactive] public bool CanPlay { get; set; }
+        [Reactive] public partial bool CanPlay { get; set; }
         public double PlaybackDelay { get; set; }
 
         public event EventHandler PlaybackError;
