@@ -64,14 +64,14 @@ namespace Cognex.Desktop.Tools.Docking
         }
     }
 
+    /// <summary>
+    /// A document; the controller it is made for is the caller's to keep.
+    /// </summary>
     public class DocumentViewModel : LayoutItemViewModel, IDocumentViewModel
     {
         public DocumentViewModel(IDocumentController controller)
         {
-            Controller = controller;
         }
-
-        public IDocumentController Controller { get; }
 
         public virtual void Dispose()
         {

@@ -17,7 +17,7 @@ using QuickBuild.Services;
 
 namespace QuickBuild.Prototyping.Services
 {
-    internal class CamerasService : ICamerasService
+    internal class CamerasService : ICamerasService, IWorkspaceService
     {
         private const string CameraFileNamePrefix = "Camera_";
 

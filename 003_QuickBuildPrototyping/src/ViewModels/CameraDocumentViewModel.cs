@@ -181,9 +181,9 @@ namespace QuickBuild.Prototyping.ViewModels
                 return;
             }
 
-            // Create mode makes an empty database file. Closing it and waiting releases the file
+            // Write mode makes an empty database file. Closing it and waiting releases the file
             // before OpenDatabase opens it.
-            new CdbImageDb(fileName, ImageFileModeConstants.Create).Close().Wait();
+            new CdbImageDb(fileName, ImageFileModeConstants.Write).Close().Wait();
 
             _imageDbService.OpenDatabase(fileName);
 

@@ -92,18 +92,18 @@ namespace QuickBuild.Prototyping.ViewModels
         public static System.Windows.Media.Imaging.BitmapImage UpdateIcon(ImageDbState state)
         {
             System.Windows.Media.Imaging.BitmapImage icon;
-            // Unknown and NotFound share the missing icon; any unlisted state falls through to the
-            // read-write icon.
+            // Failed shows the missing icon; any unlisted state falls through to the read-write
+            // icon.
             switch (state)
             {
-                case ImageDbState.Unknown:
-                case ImageDbState.NotFound:
+                case ImageDbState.Failed:
                     icon = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/QuickBuild.Prototyping;component/Images/DatabaseMissing_20x.png"));
                     break;
-                case ImageDbState.ReadOnly:
+                case ImageDbState.Read:
                     icon = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/QuickBuild.Prototyping;component/Images/DatabaseReadonly_20x.png"));
                     break;
-                case ImageDbState.ReadWrite:
+                case ImageDbState.Update:
+                case ImageDbState.Write:
                 default:
                     icon = new System.Windows.Media.Imaging.BitmapImage(new Uri("pack://application:,,,/QuickBuild.Prototyping;component/Images/DatabasePerformance_20x.png"));
                     break;  

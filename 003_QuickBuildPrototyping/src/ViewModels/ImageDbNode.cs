@@ -53,7 +53,7 @@ namespace QuickBuild.Prototyping.ViewModels
         {
             // A missing database shows its path inside the missing-source message; otherwise just
             // the path.
-            Description = (Controller.State == Services.ImageDb.ImageDbState.NotFound) ?  string.Format(Properties.Resources.MissingImageSourceDescription,_imageDb.Path) : _imageDb.Path;
+            Description = (Controller.State == Services.ImageDb.ImageDbState.Failed) ?  string.Format(Properties.Resources.MissingImageSourceDescription,_imageDb.Path) : _imageDb.Path;
         }
 
 

@@ -11,6 +11,9 @@ using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Prototyping.ViewModels
 {
+    // The namespace QuickBuild.Prototyping.Controller would hide the filmstrip controller.
+    using Controller = Cognex.Filmstrip.Controller;
+
     /// <summary>
     /// Toolbar state for playback: navigation commands, looping, playing flag and a delay exposed
     /// as decimal for numeric editors.

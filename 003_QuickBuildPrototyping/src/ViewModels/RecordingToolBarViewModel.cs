@@ -11,6 +11,9 @@ using ReactiveUI.SourceGenerators;
 
 namespace QuickBuild.Prototyping.ViewModels
 {
+    // The namespace QuickBuild.Prototyping.Controller would hide the filmstrip controller.
+    using Controller = Cognex.Filmstrip.Controller;
+
     /// <summary>
     /// Toolbar state for recording. Follows Controller, its State and the Subject's acquisition
     /// sources so the toggle command's availability is requeried when any of them changes.

@@ -62,9 +62,12 @@ namespace QuickBuild.Prototyping.ViewModels
             toolBlocksObservable.ObserveOn(scheduler ?? DispatcherScheduler.Current).ActOnEveryObject(AddChild, RemoveChild);
 
             Add = ToolChainCommands.CreateAddToolBlockCommand(toolChainService, imageSourceProvider, imageDbService, appUI);
+            Open = ToolChainCommands.CreateOpenToolBlockCommand(toolChainService, imageSourceProvider, imageDbService, appUI);
         }
 
         public ICommand Add { get; }
+
+        public ICommand Open { get; }
 
         public int Order
         {

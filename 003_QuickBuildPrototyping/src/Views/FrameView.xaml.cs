@@ -9,11 +9,12 @@ namespace QuickBuild.Prototyping.Views
     internal partial class FrameView
     {
         /// <summary>
-        /// View for a FrameAccessor; its XAML holds only an empty grid.
+        /// View for a FrameAccessor: the image of the frame's first stream.
         /// </summary>
         public FrameView()
         {
             InitializeComponent();
+            DataContextChanged += (sender, e) => Image.DataContext = (e.NewValue as FrameAccessor)?.Frame?.Data[0].GetAcquisitionData();
         }
     }
 }

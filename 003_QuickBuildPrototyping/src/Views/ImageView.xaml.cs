@@ -14,7 +14,7 @@ namespace QuickBuild.Prototyping.Views
 
         private void ImageView_DataContextChanged(object sender, DependencyPropertyChangedEventArgs e)
         {
-            _ = e.NewValue;
+            Display.Image = e.NewValue as Cognex.Vision.IImage;
         }
     }
 }

@@ -5,6 +5,9 @@ using QuickBuild.Prototyping.ViewModels;
 
 namespace QuickBuild.Prototyping.Views
 {
+  // The namespace QuickBuild.Prototyping.Controller would hide the filmstrip controller.
+  using Controller = Cognex.Filmstrip.Controller;
+
   /// <summary>
   ///   <para>A control that contains controls to step through
   ///   images in a <see cref="Controller" />.</para>

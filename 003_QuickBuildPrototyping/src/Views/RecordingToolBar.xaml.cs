@@ -9,6 +9,9 @@ using QuickBuild.Prototyping.ViewModels;
 
 namespace QuickBuild.Prototyping.Views
 {
+    // The namespace QuickBuild.Prototyping.Controller would hide the filmstrip controller.
+    using Controller = Cognex.Filmstrip.Controller;
+
     public partial class RecordingToolBar : UserControl
     {
         /// <summary>

@@ -89,19 +89,18 @@ namespace QuickBuild.Prototyping.Controller.ImageSource
             }
             else
             {
-                // Invalid and missing-stream states show the missing icon. Ok, performance, Closed
-                // and any other state share the performance icon.
+                // A failed database shows the missing icon. Update, Write, Closed and any other
+                // state share the performance icon.
                 switch (State)
                 {
-                    case ImageDbState.Invalid:
-                    case ImageDbState.ReadOnlyMissingStream:
+                    case ImageDbState.Failed:
                         Icon = (BitmapSource)ImageLoader.LoadImage(@"DatabaseMissing_20x.png");
                         break;
-                    case ImageDbState.ReadOnly:
+                    case ImageDbState.Read:
                         Icon = (BitmapSource)ImageLoader.LoadImage(@"DatabaseReadonly_20x.png");
                         break;
-                    case ImageDbState.Ok:
-                    case ImageDbState.OkPerformance:
+                    case ImageDbState.Update:
+                    case ImageDbState.Write:
                     case ImageDbState.Closed:
                     default:
                         Icon = (BitmapSource)ImageLoader.LoadImage(@"DatabasePerformance_20x.png");

@@ -13,7 +13,7 @@ using ReactiveUI;
 
 namespace QuickBuild.Prototyping.Controller.ToolChain
 {
-    public class ToolChainService : ReactiveObject, IToolChainService
+    public class ToolChainService : ReactiveObject, IToolChainService, IWorkspaceService
     {
         private readonly ReadOnlyObservableCollection<IToolChainController> _toolChainControllers;
 

@@ -9,7 +9,7 @@ using QuickBuild.Workspace.Explorer.MenuItems;
 namespace QuickBuild.Prototyping.ViewModels.Menu
 {
     /// <summary>
-    /// Points a configured image database at a new source. The dialog offered matches the kind of
+    /// Points an image database whose source is missing at a new source. The dialog offered matches the kind of
     /// the current path.
     /// </summary>
     public class ReconfigureImageDbMenuItem : LocalizedSingleItemContextMenuItemBase<ImageDbNode>
@@ -51,13 +51,13 @@ namespace QuickBuild.Prototyping.ViewModels.Menu
 
         protected override bool IsEnabled(ImageDbNode selected)
         {
-            // Shown and enabled only once the database is configured.
-            return selected.Controller.State == ImageDbState.Configured;
+            // Shown and enabled only while the database's source is missing.
+            return selected.Controller.State == ImageDbState.Failed;
         }
 
         protected override bool IsVisible(ImageDbNode selected)
         {
-            return selected.Controller.State == ImageDbState.Configured;
+            return selected.Controller.State == ImageDbState.Failed;
         }
 
         protected override void SetLocalizedTexts()

@@ -1,0 +1,17 @@
+using System.Windows.Controls;
+
+namespace QuickBuild.Prototyping.ViewModels.Filmstrip.ImageDb
+{
+    /// <summary>
+    /// Shows the image of an ImageDbAcquisitionPreviewViewModel.
+    /// </summary>
+    internal class ImageDbAcquisitionPreviewTemplate : UserControl
+    {
+        public ImageDbAcquisitionPreviewTemplate()
+        {
+            var display = new DisplayControl();
+            display.SetBinding(DisplayControl.ImageProperty, nameof(ImageDbAcquisitionPreviewViewModel.Image));
+            Content = display;
+        }
+    }
+}
