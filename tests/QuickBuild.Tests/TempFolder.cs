@@ -1,6 +1,8 @@
 using System;
 using System.IO;
 using Cognex.Vision;
+using Cognex.Vision.ImageFile;
+using QuickBuild.Prototyping.Services.ImageDb.Cdb;
 
 namespace QuickBuild.Tests
 {
@@ -19,6 +21,24 @@ namespace QuickBuild.Tests
         public string File(string name) => System.IO.Path.Combine(Path, name);
 
         public static GreyImage Image(byte value) => new GreyImage(2, 2, new[] { value, value, value, value });
+
+        /// <summary>
+        /// A new CDB file holding one image per value, each filled with its value.
+        /// </summary>
+        public string Cdb(string name, params byte[] values)
+        {
+            var path = File(name);
+            var db = new CdbImageDb(path, ImageFileModeConstants.Write);
+            foreach (var value in values)
+            {
+                db.AppendImage(Image(value)).Wait();
+            }
+
+            db.Close().Wait();
+            return path;
+        }
+
+        public static byte Pixel(object image) => ((GreyImage)image).Pixels[0];
 
         public void Dispose()
         {

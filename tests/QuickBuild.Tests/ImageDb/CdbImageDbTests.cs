@@ -16,7 +16,7 @@ namespace QuickBuild.Tests.ImageDb
 
         public void Dispose() => _folder.Dispose();
 
-        private static byte FirstPixel(IFrame frame) => ((GreyImage)frame.Data[0].GetAcquisitionData()).Pixels[0];
+        private static byte FirstPixel(IFrame frame) => TempFolder.Pixel(frame.Data[0].GetAcquisitionData());
 
         private class TestFrame : IFrame, IAcquisitionData
         {
@@ -93,10 +93,7 @@ namespace QuickBuild.Tests.ImageDb
         [Fact]
         public async Task ExistingFileThatCannotBeWrittenOpensAsRead()
         {
-            var path = _folder.File("readonly.cdb");
-            var writer = new CdbImageDb(path, ImageFileModeConstants.Write);
-            await writer.AppendImage(TempFolder.Image(7));
-            await writer.Close();
+            var path = _folder.Cdb("readonly.cdb", 7);
             File.SetAttributes(path, FileAttributes.ReadOnly);
 
             var db = new CdbImageDb(path, ImageFileModeConstants.Update);
@@ -135,11 +132,7 @@ namespace QuickBuild.Tests.ImageDb
         [Fact]
         public async Task FixRepointsTheDatabaseToAnotherFile()
         {
-            var other = _folder.File("other.cdb");
-            var writer = new CdbImageDb(other, ImageFileModeConstants.Write);
-            await writer.AppendImage(TempFolder.Image(9));
-            await writer.AppendImage(TempFolder.Image(8));
-            await writer.Close();
+            var other = _folder.Cdb("other.cdb", 9, 8);
             var db = new CdbImageDb(_folder.File("gone.cdb"));
             var changed = false;
             db.Changed += (_, _) => changed = true;
