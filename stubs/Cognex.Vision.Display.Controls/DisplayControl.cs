@@ -15,14 +15,15 @@ namespace Cognex.Vision.Display
     }
 
     /// <summary>
-    /// Draws its Image centred at the current zoom; Fit zooms so that the whole image shows, and
-    /// in the Zoom mouse-wheel mode the wheel zooms in and out.
+    /// Draws its Image centred at the current zoom; Fit zooms so that the whole image shows, also
+    /// after the control is resized, and in the Zoom mouse-wheel mode the wheel zooms in and out.
     /// </summary>
     public class DisplayControl : Control
     {
         private IImage _image;
         private Bitmap _bitmap;
         private double _zoom = 1;
+        private bool? _fit;
 
         public DisplayControl()
         {
@@ -52,6 +53,7 @@ namespace Cognex.Vision.Display
         /// </summary>
         public void Fit(bool zoomIn)
         {
+            _fit = zoomIn;
             if (_image != null && _image.Width > 0 && _image.Height > 0 && Width > 0 && Height > 0)
             {
                 var zoom = Math.Min((double)Width / _image.Width, (double)Height / _image.Height);
@@ -61,11 +63,21 @@ namespace Cognex.Vision.Display
             Invalidate();
         }
 
+        protected override void OnResize(EventArgs e)
+        {
+            base.OnResize(e);
+            if (_fit.HasValue)
+            {
+                Fit(_fit.Value);
+            }
+        }
+
         protected override void OnMouseWheel(MouseEventArgs e)
         {
             base.OnMouseWheel(e);
             if (MouseWheelMode == DisplayMouseWheelModeConstants.Zoom)
             {
+                _fit = null;
                 _zoom *= e.Delta > 0 ? 1.25 : 0.8;
                 Invalidate();
             }

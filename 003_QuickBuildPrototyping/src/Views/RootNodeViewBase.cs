@@ -7,7 +7,7 @@ using ReactiveUI;
 
 namespace QuickBuild.Prototyping.Views
 {
-    public class RootNodeViewBase<TViewModel> : ReactiveUserControl<TViewModel> where TViewModel : class
+    public abstract class RootNodeViewBase<TViewModel> : ReactiveUserControl<TViewModel> where TViewModel : class
     {
         /// <summary>
         /// Marking the second and later presses handled in the preview phase stops double clicks

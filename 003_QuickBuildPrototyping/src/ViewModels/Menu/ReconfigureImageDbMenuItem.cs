@@ -9,8 +9,8 @@ using QuickBuild.Workspace.Explorer.MenuItems;
 namespace QuickBuild.Prototyping.ViewModels.Menu
 {
     /// <summary>
-    /// Points an image database whose source is missing at a new source. The dialog offered matches the kind of
-    /// the current path.
+    /// Points an image database whose source is missing at a new source. The dialog offered
+    /// matches the kind of the current path.
     /// </summary>
     public class ReconfigureImageDbMenuItem : LocalizedSingleItemContextMenuItemBase<ImageDbNode>
     {
