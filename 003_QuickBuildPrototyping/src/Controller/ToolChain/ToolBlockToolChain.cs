@@ -13,11 +13,9 @@ namespace QuickBuild.Prototyping.Controller.ToolChain
     /// <summary>
     /// A tool chain made of one tool block. Its pins follow the block's inputs and outputs.
     /// </summary>
-    public class ToolBlockToolChain : IToolChain, IDisposable
+    public class ToolBlockToolChain : IToolChain
     {
         private const string InputImageName = "InputImage";
-        private readonly CollectionSource<ToolPin> _inputs;
-        private readonly CollectionSource<ToolPin> _outputs;
 
         /// <summary>
         /// A new tool block with one image input, so that the chain can take an image source.
@@ -37,10 +35,8 @@ namespace QuickBuild.Prototyping.Controller.ToolChain
         private ToolBlockToolChain(ToolBlock toolBlock)
         {
             ToolBlock = toolBlock;
-            _inputs = new CollectionSource<ToolPin>(toolBlock.Inputs);
-            _outputs = new CollectionSource<ToolPin>(toolBlock.Outputs);
-            Inputs = BindPins(_inputs);
-            Outputs = BindPins(_outputs);
+            Inputs = BindPins(toolBlock.Inputs);
+            Outputs = BindPins(toolBlock.Outputs);
         }
 
         public ReadOnlyObservableCollection<ToolChainPin> Inputs { get; }
@@ -70,15 +66,9 @@ namespace QuickBuild.Prototyping.Controller.ToolChain
             Serializer.SaveObjectToFile(ToolBlock, filename);
         }
 
-        public void Dispose()
+        private static ReadOnlyObservableCollection<ToolChainPin> BindPins(Cognex.Rbbt.ICollection<ToolPin> pins)
         {
-            _inputs.Dispose();
-            _outputs.Dispose();
-        }
-
-        private static ReadOnlyObservableCollection<ToolChainPin> BindPins(CollectionSource<ToolPin> pins)
-        {
-            pins.SourceList.Connect()
+            new CollectionSource<ToolPin>(pins).SourceList.Connect()
                 .Transform(p => new ToolChainPin(p))
                 .DisposeMany()
                 .Bind(out var bound)
