@@ -115,7 +115,7 @@ namespace Cognex.Filmstrip
         /// <summary>
         /// Shows one frame through the view of its view model, once it is in a filmstrip.
         /// </summary>
-        private class FrameViewHost : ContentControl
+        public class FrameViewHost : ContentControl
         {
             public FrameViewHost()
             {

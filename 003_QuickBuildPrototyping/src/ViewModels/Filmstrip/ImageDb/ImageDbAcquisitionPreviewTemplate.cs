@@ -5,7 +5,7 @@ namespace QuickBuild.Prototyping.ViewModels.Filmstrip.ImageDb
     /// <summary>
     /// Shows the image of an ImageDbAcquisitionPreviewViewModel.
     /// </summary>
-    internal class ImageDbAcquisitionPreviewTemplate : UserControl
+    public class ImageDbAcquisitionPreviewTemplate : UserControl
     {
         public ImageDbAcquisitionPreviewTemplate()
         {
