@@ -5,7 +5,7 @@ namespace QuickBuild.Prototyping.Views
     internal partial class CameraRootNodeView : RootNodeViewBase<CamerasRootNode>
     {
         /// <summary>
-        /// View for the cameras root node; its XAML holds only an empty grid.
+        /// View for the cameras root node; it shows the name and the add command.
         /// </summary>
         public CameraRootNodeView()
         {

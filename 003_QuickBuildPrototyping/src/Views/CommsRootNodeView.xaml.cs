@@ -8,7 +8,7 @@ namespace QuickBuild.Prototyping.Views
     internal partial class CommsRootNodeView : RootNodeViewBase<CommsRootNode>
     {
         /// <summary>
-        /// View for the comms root node; its XAML holds only an empty grid.
+        /// View for the comms root node; it shows the name and the add command.
         /// </summary>
         public CommsRootNodeView()
         {

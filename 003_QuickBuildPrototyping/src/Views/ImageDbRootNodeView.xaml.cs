@@ -8,7 +8,7 @@ namespace QuickBuild.Prototyping.Views
     public partial class ImageDbRootNodeView : RootNodeViewBase<ImageDbRootNode>
     {
         /// <summary>
-        /// Public, unlike the other root node views; its XAML holds only an empty grid.
+        /// Public, unlike the other root node views; it shows the name and the add command.
         /// </summary>
         public ImageDbRootNodeView()
         {
