@@ -1,4 +1,5 @@
 // Stand-in for an outside vision library that no registry serves: the communication card, simulated.
+// Its input lines count up by one on each read; nothing writes the outputs, so they stay off.
 using System;
 using System.Collections;
 using System.Collections.Generic;
@@ -61,7 +62,8 @@ namespace Cognex.Vision.Comm
     }
 
     /// <summary>
-    /// Eight input lines and eight output lines; nothing is wired to them, so every line is off.
+    /// Eight input lines and eight output lines. The input bank counts up by one on each read, the
+    /// way the simulated camera gives a new image with each acquisition; the outputs stay off.
     /// </summary>
     public class Dio
     {
@@ -83,6 +85,14 @@ namespace Cognex.Vision.Comm
         /// <summary>
         /// The states of the bank's lines, line i in bit i.
         /// </summary>
-        public int ReadLines(DioBankConstants bank) => _lineStates[bank];
+        public int ReadLines(DioBankConstants bank)
+        {
+            if (IsInputBank(bank))
+            {
+                _lineStates[bank] = (_lineStates[bank] + 1) % (1 << LinesPerBank);
+            }
+
+            return _lineStates[bank];
+        }
     }
 }

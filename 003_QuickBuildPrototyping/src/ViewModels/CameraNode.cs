@@ -37,14 +37,15 @@ namespace QuickBuild.Prototyping.ViewModels
             this.WhenPropertyChanged(x => x.Name).Subscribe(x => cameraInfo.Name = x.Value).DisposeWith(_disposables);
         }
 
-        public override string RelatedDocumentId => _cameraInfo.Id.ToString();
+        public override string RelatedDocumentId => _cameraInfo?.Id.ToString();
 
         /// <summary>
-        /// A name is rejected when another camera already uses it.
+        /// A name is rejected when another camera already uses it. The base constructor validates
+        /// and may read RelatedDocumentId before the camera is set; both then skip the camera.
         /// </summary>
         public override void Validate(string property, string value)
         {
-            if (property != nameof(Name))
+            if (property != nameof(Name) || _cameraInfo == null)
             {
                 return;
             }

@@ -1,6 +1,9 @@
 using System;
+using System.Collections.Generic;
 using System.IO;
 using System.Linq;
+using System.Reactive.Concurrency;
+using System.Reactive.Linq;
 using System.Threading.Tasks;
 using Cognex.Filmstrip;
 using Cognex.Vision;
@@ -10,6 +13,7 @@ using QuickBuild.Prototyping.Controller.ImageDb;
 using QuickBuild.Prototyping.Controller.ImageSource;
 using QuickBuild.Prototyping.Services;
 using QuickBuild.Prototyping.ViewModels.Filmstrip.ImageDb;
+using ReactiveUI;
 using Xunit;
 
 namespace QuickBuild.Tests.Cameras
@@ -75,25 +79,46 @@ namespace QuickBuild.Tests.Cameras
             Assert.Null(new CameraSourceAccessor(_service, Guid.NewGuid()).NextImage());
         }
 
-        [Fact]
-        public async Task CameraRecorderAppendsOnlyTheImagesAcquiredWhileRecording()
+        /// <summary>
+        /// The camera raises NewImage on a pool thread; the recorder appends on the main thread
+        /// scheduler, here a thread of the test's own.
+        /// </summary>
+        [Theory]
+        [InlineData]
+        [InlineData((byte)9)]
+        public async Task CameraRecorderAppendsTheImagesAcquiredWhileRecordingOnTheMainThread(params byte[] existing)
         {
             var camera = await AddCamera("Camera");
             var accessor = new CameraSourceAccessor(_service, camera.Id);
+            var path = _folder.Cdb("recording.cdb", existing);
             var databases = new ImageDbService(new ImageDbFactory());
-            databases.OpenDatabase(_folder.Cdb("recording.cdb"));
+            databases.OpenDatabase(path);
+            using var mainThread = new EventLoopScheduler();
+            var mainThreadId = await Observable.Start(() => Environment.CurrentManagedThreadId, mainThread);
+            var changedOn = new List<int>();
+            databases.Databases[0].Changed += (_, _) => changedOn.Add(Environment.CurrentManagedThreadId);
+            var scheduler = RxApp.MainThreadScheduler;
+            RxApp.MainThreadScheduler = mainThread;
             var recorder = new CameraRecorder(accessor) { Source = databases.Databases[0] };
+            RxApp.MainThreadScheduler = scheduler;
 
-            accessor.NextImage();
+            await accessor.NextImageAsync();
             recorder.SetState(SubjectState.Recording);
-            var recorded = new[] { accessor.NextImage(), accessor.NextImage() };
+            var recorded = new[] { await accessor.NextImageAsync(), await accessor.NextImageAsync() };
             recorder.SetState(SubjectState.Hydrated);
-            accessor.NextImage();
-
-            Assert.Equal(2, databases.Databases[0].Info.FrameCount);
-            Assert.Equal(recorded.Select(i => ((GreyImage)i).Pixels),
-                Enumerable.Range(0, 2).Select(i => ((GreyImage)databases.Databases[0].GetImage(i, 0)).Pixels));
+            await accessor.NextImageAsync();
+            await Observable.Start(databases.Databases[0].Save, mainThread);
             databases.Dispose();
+
+            Assert.NotEmpty(changedOn);
+            Assert.All(changedOn, id => Assert.Equal(mainThreadId, id));
+            var saved = new ImageDbService(new ImageDbFactory());
+            saved.OpenDatabase(path);
+            Assert.Equal(existing.Length + 2, saved.Databases[0].Info.FrameCount);
+            Assert.Equal(existing, Enumerable.Range(0, existing.Length).Select(i => TempFolder.Pixel(saved.Databases[0].GetImage(i, 0))));
+            Assert.Equal(recorded.Select(i => ((GreyImage)i).Pixels),
+                Enumerable.Range(existing.Length, 2).Select(i => ((GreyImage)saved.Databases[0].GetImage(i, 0)).Pixels));
+            saved.Dispose();
         }
 
         [Fact]
@@ -108,7 +133,7 @@ namespace QuickBuild.Tests.Cameras
         }
 
         [Fact]
-        public void CommsServiceFindsTheCardAndItsDigitalIo()
+        public void CommsServiceFindsTheCardAndItsDigitalIoWhoseInputsChange()
         {
             var comms = new CommsService();
 
@@ -118,6 +143,8 @@ namespace QuickBuild.Tests.Cameras
             Assert.False(string.IsNullOrEmpty(comms.DeviceName));
             Assert.Equal(8, comms.DiscreteIo.GetNumLines(DioBankConstants.Inputs));
             Assert.True(comms.DiscreteIo.IsOutputBank(DioBankConstants.Outputs));
+            Assert.NotEqual(comms.DiscreteIo.ReadLines(DioBankConstants.Inputs), comms.DiscreteIo.ReadLines(DioBankConstants.Inputs));
+            Assert.Equal(0, comms.DiscreteIo.ReadLines(DioBankConstants.Outputs));
         }
     }
 }

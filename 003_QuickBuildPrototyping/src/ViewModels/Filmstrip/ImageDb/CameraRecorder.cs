@@ -1,17 +1,22 @@
 using System;
+using System.Reactive.Concurrency;
 using Cognex.Filmstrip;
 using Cognex.Vision;
 using QuickBuild.Prototyping.Controller.ImageDb;
 using QuickBuild.Prototyping.Controller.ImageSource;
+using ReactiveUI;
 
 namespace QuickBuild.Prototyping.ViewModels.Filmstrip.ImageDb
 {
     /// <summary>
-    /// While recording, appends each new image of the camera to the Source database.
+    /// While recording, appends each new image of the camera to the Source database. The camera
+    /// raises NewImage off the window's thread, and the database's Changed reaches bound data, so
+    /// the append runs on the main thread scheduler taken at construction.
     /// </summary>
     internal class CameraRecorder : IRecorder
     {
         private readonly CameraSourceAccessor _cameraSourceAccessor;
+        private readonly IScheduler _mainThreadScheduler = RxApp.MainThreadScheduler;
 
         public CameraRecorder(CameraSourceAccessor cameraSourceAccessor)
         {
@@ -37,9 +42,9 @@ namespace QuickBuild.Prototyping.ViewModels.Filmstrip.ImageDb
 
         private void CameraSourceAccessorOnNewImage(object sender, EventArgs e)
         {
-            if (Recording && Source != null && _cameraSourceAccessor.CurrentImage() is IImage image)
+            if (Recording && Source is IImageDbController source && _cameraSourceAccessor.CurrentImage() is IImage image)
             {
-                Source.AddImage(image);
+                _mainThreadScheduler.Schedule(() => source.AddImage(image));
             }
         }
     }
