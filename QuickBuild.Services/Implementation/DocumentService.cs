@@ -21,8 +21,9 @@ namespace QuickBuild.Services.Implementation
         public IDocumentViewModel CurrentDocument => _docking.ActiveDocument;
 
         /// <summary>
-        /// A document whose ContentId is already open is not added again; the open one is activated
-        /// and the new one disposed.
+        /// A document whose ContentId is already open takes the open one's place in the list and
+        /// is activated; the open one is disposed after that, since the new one was built on the
+        /// same state.
         /// </summary>
         public void AddDocument(IDocumentViewModel document)
         {
@@ -30,14 +31,14 @@ namespace QuickBuild.Services.Implementation
             if (open == null)
             {
                 _docking.Documents.Add(document);
-                open = document;
             }
             else
             {
-                document.Dispose();
+                _docking.Documents[_docking.Documents.IndexOf(open)] = document;
             }
 
-            _docking.ActiveDocument = open;
+            _docking.ActiveDocument = document;
+            open?.Dispose();
         }
 
         public void RemoveDocument(string contentId)

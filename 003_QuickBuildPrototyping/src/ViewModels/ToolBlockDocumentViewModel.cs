@@ -112,9 +112,14 @@ namespace QuickBuild.Prototyping.ViewModels
             }
         }
 
+        /// <summary>
+        /// Closing the document stops the chain's continuous run, so no loop keeps going with no
+        /// Stop button left to press.
+        /// </summary>
         public override void Dispose()
         {
             Disposing?.Invoke(this, EventArgs.Empty);
+            RunCommands.StopContinuousCommand.Execute(null);
             base.Dispose();
             _disposables.Dispose();
         }

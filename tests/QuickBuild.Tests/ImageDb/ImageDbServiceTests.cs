@@ -2,6 +2,7 @@ using System;
 using System.IO;
 using System.Linq;
 using System.Threading.Tasks;
+using Cognex.Vision.ImageFile;
 using QuickBuild.Prototyping.Controller.ImageDb;
 using QuickBuild.Prototyping.Controller.ImageSource;
 using QuickBuild.Prototyping.Services.ImageDb;
@@ -51,6 +52,18 @@ namespace QuickBuild.Tests.ImageDb
             var error = Assert.Throws<ArgumentException>(() => _service.OpenDatabase(path));
 
             Assert.Equal("The path is not an image folder, an image file or an image database.", error.Message);
+            Assert.Empty(_service.Databases);
+        }
+
+        [Fact]
+        public void OpenDatabaseOfAFileThatIsNotADatabaseThrowsItsReasonAndAddsNothing()
+        {
+            var path = _folder.File("junk.cdb");
+            File.WriteAllText(path, "not a database");
+
+            var error = Assert.Throws<FileOpenException>(() => _service.OpenDatabase(path));
+
+            Assert.Contains(path, error.Message);
             Assert.Empty(_service.Databases);
         }
 

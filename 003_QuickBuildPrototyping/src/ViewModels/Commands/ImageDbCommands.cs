@@ -1,6 +1,7 @@
 using System;
 using System.Windows;
 using System.Windows.Input;
+using Cognex.Vision.ImageFile;
 using QuickBuild.Prototyping.Controller.ImageDb;
 using QuickBuild.Services;
 using ReactiveUI;
@@ -11,7 +12,7 @@ namespace QuickBuild.Prototyping.ViewModels.Commands
     {
         /// <summary>
         /// Lets the user choose a folder or an image file and opens it as an image database; a
-        /// path that cannot be opened shows why.
+        /// path or file that cannot be opened shows why.
         /// </summary>
         public static ICommand GetOpenImageDatabaseCommand(IImageDbService imageDbService, IApplicationUI appUI)
         {
@@ -27,7 +28,7 @@ namespace QuickBuild.Prototyping.ViewModels.Commands
                 {
                     imageDbService.OpenDatabase(openImageDb.SelectedImageDatabase);
                 }
-                catch (ArgumentException e)
+                catch (Exception e) when (e is ArgumentException || e is FileOpenException)
                 {
                     appUI.Dialogs.ShowErrorMessage(e.Message);
                 }
