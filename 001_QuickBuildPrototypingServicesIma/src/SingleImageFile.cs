@@ -164,7 +164,7 @@ namespace QuickBuild.Prototyping.Services.ImageDb
 
         /// <summary>
         /// Watches each path segment from its parent, so renaming or deleting any ancestor folder
-        /// raises Changed. For "C:\a\b.png" it watches "C:" for "a" and "C:\a" for "b.png".
+        /// raises Changed. For "C:\a\b.png" it watches "C:\" for "a" and "C:\a\" for "b.png".
         /// </summary>
         private void RegisterParentDirWatchers()
         {
@@ -175,7 +175,8 @@ namespace QuickBuild.Prototyping.Services.ImageDb
 
             for (var i = 0; i <= directories.Length - 2; i++)
             {
-                parentDir = Path.Combine(parentDir, directories[i]);
+                // The separator keeps a drive ("C:") rooted instead of relative to its current folder.
+                parentDir = Path.Combine(parentDir, directories[i] + "\\");
 
                 _parentDirWatchers.Add(
                     CreateFileSystemWatcher(parentDir, directories[i + 1]));
@@ -196,9 +197,13 @@ namespace QuickBuild.Prototyping.Services.ImageDb
 
         private void UnregisterWatcher()
         {
-            if (!_watchers.TryGetValue(this.Name, out var watcher)) return;
-            UnregisterWatcher(watcher);
-            _watchers.Remove(this.Name);
+            // Every entry goes, since Name may have changed since the watcher was registered.
+            foreach (var watcher in _watchers.Values)
+            {
+                UnregisterWatcher(watcher);
+            }
+
+            _watchers.Clear();
         }
 
         private void UnregisterWatcher(FileSystemWatcher watcher)

@@ -23,8 +23,7 @@ namespace QuickBuild.Prototyping.Services.ImageDb.Cdb
         }
 
         /// <summary>
-        /// Also used by Fix, which reopens without closing or unsubscribing from the previous file
-        /// object.
+        /// Also used by Fix, which first closes and unsubscribes from the previous file object.
         /// </summary>
         private void OpenImageFileCdb(string filename, ImageFileModeConstants openMode)
         {
@@ -212,6 +211,7 @@ namespace QuickBuild.Prototyping.Services.ImageDb.Cdb
         public Task Fix(string path)
         {
             // Always opens as Update; a missing path becomes Failed rather than being created.
+            this.Close().Wait();
             OpenImageFileCdb(path, ImageFileModeConstants.Update);
             this.Changed?.Invoke(this, EventArgs.Empty);
             return Task.CompletedTask;

@@ -137,7 +137,8 @@ namespace QuickBuild.Prototyping.Services.ImageDb.ImageFolder
 
             for (var i = 0; i <= directories.Length - 2; i++)
             {
-                parentDir = Path.Combine(parentDir, directories[i]);
+                // The separator keeps a drive ("C:") rooted instead of relative to its current folder.
+                parentDir = Path.Combine(parentDir, directories[i] + "\\");
 
                 _parentDirWatchers.Add(
                     CreateFileSystemWatcher(parentDir, directories[i + 1]));
