@@ -55,14 +55,15 @@ namespace QuickBuild.Workspace.Explorer
 
             _settingsService = settingsService;
             _settingKey = settingKey;
-            _sourceNodes = new SourceList<IExplorerNode>();
+            _sourceNodes = new SourceList<IExplorerNode>().DisposeWith(_disposables);
 
             // Children is filled on the given scheduler, or on the dispatcher when none is passed.
             // Tests can pass an immediate scheduler so Children updates synchronously.
             _sourceNodes.Connect()
                 .ObserveOn(scheduler ?? DispatcherScheduler.Current)
                 .Bind(out _nodes)
-                .Subscribe();
+                .Subscribe()
+                .DisposeWith(_disposables);
 
             var sds = Children.ToObservableChangeSet();
 
@@ -453,9 +454,8 @@ namespace QuickBuild.Workspace.Explorer
                 else
                 {
                     // When sorting is not by name, nodes compare by creation index. Indexes are
-                    // unique, so equal never comes up except for a node compared with itself,
-                    // which gives 1.
-                    compareTo = x.NodeCreationIndex < y.NodeCreationIndex ? -1 : 1;
+                    // unique, so equal comes up only for a node compared with itself.
+                    compareTo = x.NodeCreationIndex.CompareTo(y.NodeCreationIndex);
                 }
 
                 return compareTo;

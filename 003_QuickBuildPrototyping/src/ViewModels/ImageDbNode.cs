@@ -83,6 +83,7 @@ namespace QuickBuild.Prototyping.ViewModels
         protected override void Dispose(bool disposing)
         {
             _imageDb.Changed -= ImageDbChanged;
+            base.Dispose(disposing);
         }
         
         string IRenameExplorerNode.Name

@@ -1,3 +1,4 @@
+using System;
 using System.Windows;
 using QuickBuild.Services;
 using QuickBuild.Services.Utils;
@@ -29,10 +30,20 @@ namespace QuickBuild.Workspace.AppMenu.File
                 var (workspacePath, dialogResult) = appUI.Dialogs.SelectDirectory(string.Empty);
                 if (dialogResult)
                 {
-                    // If Load throws, ClearBusyState is skipped and the busy state remains.
+                    // A failed load is shown as an error, and the busy state is cleared either way.
                     appUI.BusyIndicator.SetBusyState(Resources.OpenWorkspaceWaitingMessage);
-                    await workspace.Load(workspacePath);
-                    appUI.BusyIndicator.ClearBusyState();
+                    try
+                    {
+                        await workspace.Load(workspacePath);
+                    }
+                    catch (Exception e)
+                    {
+                        appUI.Dialogs.ShowErrorMessage(Resources.FailedToLoadWorkspaceMessage + Environment.NewLine + e.Message);
+                    }
+                    finally
+                    {
+                        appUI.BusyIndicator.ClearBusyState();
+                    }
                 }
             }, null);
         }
