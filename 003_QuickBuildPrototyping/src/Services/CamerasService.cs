@@ -150,27 +150,30 @@ namespace QuickBuild.Prototyping.Services
             foreach (var cameraConfig in savedCameraConfigs)
             {
                 // Unmatched configs get empty serial and interface and IsConnected false, so
-                // IsLoaded is false and CheckDevices skips them.
+                // IsLoaded is false and CheckDevices skips them. A settings file that is missing
+                // or unreadable leaves AcqFifo null, so the camera is kept and saved again.
+                IAcqFifo acqFifo = null;
                 try
                 {
-                    var acqFifo = (IAcqFifo) Serializer.LoadObjectFromFile(
+                    acqFifo = (IAcqFifo) Serializer.LoadObjectFromFile(
                         Path.Combine(workspacePath, cameraConfig.Path));
-                    _cameraInfoSourceCache.AddOrUpdate(new CameraInfo(
-                        this,
-                        cameraConfig.Id,
-                        acqFifo,
-                        cameraConfig.Model,
-                        cameraConfig.Name,
-                        "",
-                        "",
-                        false,
-                        cameraConfig.FilmstripSource,
-                        cameraConfig.Path));
                 }
                 catch
                 {
                     // ignored
                 }
+
+                _cameraInfoSourceCache.AddOrUpdate(new CameraInfo(
+                    this,
+                    cameraConfig.Id,
+                    acqFifo,
+                    cameraConfig.Model,
+                    cameraConfig.Name,
+                    "",
+                    "",
+                    false,
+                    cameraConfig.FilmstripSource,
+                    cameraConfig.Path));
             }
         }
 
@@ -207,8 +210,8 @@ namespace QuickBuild.Prototyping.Services
                 new JsonSerializerOptions {WriteIndented = true});
             File.WriteAllText(GetConfigPath(workspacePath), json);
 
-            // Write AcqFifo settings
-            foreach (var info in CameraInfos)
+            // Write AcqFifo settings; a camera loaded without them has none to write
+            foreach (var info in CameraInfos.Where(i => i.AcqFifo != null))
             {
                 Serializer.SaveObjectToFile(
                     info.AcqFifo,

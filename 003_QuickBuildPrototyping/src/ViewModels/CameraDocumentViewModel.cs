@@ -68,7 +68,7 @@ namespace QuickBuild.Prototyping.ViewModels
 
             // In manual trigger mode one image is acquired up front so the document shows
             // something. Failures are shown in a dialog and construction still completes.
-            if (acqFifo.OwnedTriggerParams.TriggerModel == AcqTriggerModelConstants.Manual)
+            if (acqFifo?.OwnedTriggerParams.TriggerModel == AcqTriggerModelConstants.Manual)
             {
                 try
                 {
@@ -114,12 +114,13 @@ namespace QuickBuild.Prototyping.ViewModels
             var blankFilmstrip = new NewFilmstripSource();
 
             // The blank "new" entry is added first, so First() in OnImageDatabasesChanged always
-            // has an item. Wrappers are keyed by database Id, and AutoRefresh re-emits them when
-            // their properties change. On the first emission FilmstripSource is still null, so the
+            // has an item. Wrappers are keyed by database Id and disposed when their database
+            // leaves the list, and AutoRefresh re-emits them when their properties change. On the first emission FilmstripSource is still null, so the
             // blank entry gets selected; the assignment below then restores the saved choice.
             imageDbService.Databases.ToObservableChangeSet(a => a.Id)
                           .AutoRefresh()
-                          .Transform(idbc => (IFilmstripSource)new ExistingFilmstripSource(idbc).DisposeWith(_disposables))
+                          .Transform(idbc => (IFilmstripSource)new ExistingFilmstripSource(idbc))
+                          .DisposeMany()
                           .StartWithItem(blankFilmstrip, blankFilmstrip.Id)
                           .Bind(out _availableFilmstripSources)
                           .Subscribe(_ => OnImageDatabasesChanged())
@@ -322,9 +323,9 @@ namespace QuickBuild.Prototyping.ViewModels
         public ReadOnlyObservableCollection<IFilmstripSource> AvailableFilmstripSources => _availableFilmstripSources;
 
         /// <summary>
-        /// The selected Id is persisted on the camera info. The subject records into the database
-        /// with the same Id, or into null when none matches. Recording is force-enabled only for
-        /// the "new" entry.
+        /// The selected Id is persisted on the camera info. The subject, if there is a FIFO,
+        /// records into the database with the same Id, or into null when none matches. Recording
+        /// is force-enabled only for the "new" entry.
         /// </summary>
         public IFilmstripSource FilmstripSource
         {
@@ -334,8 +335,8 @@ namespace QuickBuild.Prototyping.ViewModels
                 _filmstripSource = value;
                 _cameraInfo.FilmstripSourceId = value?.Id;
                 var subject = (CameraFilmstripSubject)Controller.Subject;
-                subject.Source = _imageDbService.Databases.FirstOrDefault(c => c.Id == value?.Id) as ImageDbController;
-                subject.Recorder.ForceEnableRecording = value is NewFilmstripSource;
+                subject?.Source = _imageDbService.Databases.FirstOrDefault(c => c.Id == value?.Id) as ImageDbController;
+                subject?.Recorder.ForceEnableRecording = value is NewFilmstripSource;
                 IsNotNewFilmstripSource = !(value is NewFilmstripSource);
                 this.RaisePropertyChanged();
             }

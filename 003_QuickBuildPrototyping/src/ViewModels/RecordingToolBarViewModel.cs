@@ -60,10 +60,17 @@ namespace QuickBuild.Prototyping.ViewModels
         private void HandleControllerChanged()
         {
             this.CreateCommands();
-            // Old controller subscriptions are dropped first so a previous Controller can no
-            // longer drive this view model.
+            // Old controller subscriptions, with those on its subject and state, are dropped first
+            // so a previous Controller can no longer drive this view model.
             this._controllerSubscriptions?.Dispose();
+            this._aquisitionSourcesChangedSuscription?.Dispose();
+            this._subjectStateSubscription?.Dispose();
             this._controllerSubscriptions = new CompositeDisposable();
+            if (this.Controller == null)
+            {
+                this.IsRecording = false;
+            }
+
             this.Controller?
                 .WhenPropertyChanged(x => x.Subject)
                 .Subscribe(_ => this.HandleControllerSubjectChanged())

@@ -97,6 +97,7 @@ namespace QuickBuild.Prototyping.ViewModels
             toolChain.ToolChain.Inputs.ToObservableChangeSet()
                 .Filter(x => x.Type == "Cognex::Vision::IImage")
                 .Transform(CreateConfig)
+                .DisposeMany()
                 .Bind(out _toolBlockInputs)
                 .Subscribe()
                 .DisposeWith(_disposables);
@@ -133,8 +134,8 @@ namespace QuickBuild.Prototyping.ViewModels
 
         public void Dispose()
         {
-            // Each config holds event subscriptions on the provider and its pin, and disposing the
-            // pipeline does not release them.
+            // Each config holds event subscriptions on the provider and its pin. A config is
+            // released when its pin goes, and every remaining one here.
             foreach (var toolBlockInput in Inputs)
             {
                 toolBlockInput.Dispose();

@@ -20,14 +20,17 @@ namespace QuickBuild.Prototyping.Views
 
         /// <summary>
         /// ViewModel is read here without a null check, so it must be assigned before the control
-        /// loads.
+        /// loads. Each load subscribes again, so every handler is removed first to keep a single one.
         /// </summary>
         private void OnLoaded(object sender, RoutedEventArgs e)
         {
+            ViewModel.PropertyChanged -= ViewModelOnPropertyChanged;
             ViewModel.PropertyChanged += ViewModelOnPropertyChanged;
+            ViewModel.Disposing -= ViewModelOnDisposing;
             ViewModel.Disposing += ViewModelOnDisposing;
             
             AcqFifoCtl.Subject = ViewModel.AcqFifo;
+            AcqFifoCtl.SubjectChanged -= AcqFifoCtlOnSubjectChanged;
             AcqFifoCtl.SubjectChanged += AcqFifoCtlOnSubjectChanged;
 
             Display.Image = ViewModel.LastAcquisition;
@@ -38,8 +41,10 @@ namespace QuickBuild.Prototyping.Views
         private void ViewModelOnDisposing(object sender, EventArgs e)
         {
             // Unsubscribed before the hosts are disposed, so tearing down the acquisition control
-            // no longer writes back to the view model.
+            // no longer writes back to the view model, nor a late acquisition to the display.
             AcqFifoCtl.SubjectChanged -= AcqFifoCtlOnSubjectChanged;
+            ViewModel.PropertyChanged -= ViewModelOnPropertyChanged;
+            ViewModel.Disposing -= ViewModelOnDisposing;
 
             FilmstripControl.Controller = null;
             FilmstripControl.Dispose();

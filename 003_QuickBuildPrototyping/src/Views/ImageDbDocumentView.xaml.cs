@@ -20,8 +20,8 @@ namespace QuickBuild.Prototyping.Views
 
     private void OnLoaded(object sender, RoutedEventArgs routedEventArgs)
     {
-      // Each load subscribes again; the handler removes itself only once, so several loads before
-      // disposal would run the cleanup more than once.
+      // Each load subscribes again, so the handler is removed first to keep a single one.
+      ViewModel.Disposing -= ViewModelOnDisposing;
       ViewModel.Disposing += ViewModelOnDisposing;
     }
 

@@ -27,9 +27,9 @@ namespace QuickBuild.Prototyping.Controller.ImageSource
             // A camera has a single stream 0, so camera entries differ only by SourceId.
             StreamId = 0;
             SourceType = ImageSourceType.Camera;
-            // AcqFifo must be non-null here. A null frame grabber marks the camera as
-            // disconnected.
-            IsCameraConnected = cameraInfo.AcqFifo.FrameGrabber != null;
+            // A null FIFO, as for a camera whose settings could not be loaded, or a null frame
+            // grabber marks the camera as disconnected.
+            IsCameraConnected = cameraInfo.AcqFifo?.FrameGrabber != null;
             cameraInfo.PropertyChanged += CameraInfoPropertyChanged;
 
             UpdateIcon();
@@ -43,7 +43,9 @@ namespace QuickBuild.Prototyping.Controller.ImageSource
             }
 
             Source = cameraInfo.Name;
-            IsCameraConnected = cameraInfo.AcqFifo.FrameGrabber != null;
+            IsCameraConnected = cameraInfo.AcqFifo?.FrameGrabber != null;
+
+            UpdateIcon();
         }
 
         public ImageSourceInfo(ImageDbStreamInfo streamInfo)

@@ -103,10 +103,11 @@ namespace QuickBuild.Prototyping.ViewModels.Filmstrip
 
         private Action DoPlay(IEnumerator<Model> frameEnumerator)
         {
+            // A new source for each series means Stop only cancels the most recent series. It is
+            // made before the series starts, so a Stop that comes first still cancels it.
+            _cancellationTokenSource = new CancellationTokenSource();
             return () =>
             {
-                // A new source for each series means Stop only cancels the most recent series.
-                _cancellationTokenSource = new CancellationTokenSource();
                 try
                 {
                     // MoveNext runs before the cancellation check, so one more frame is pulled
