@@ -60,14 +60,16 @@ namespace QuickBuild.Prototyping.ViewModels
         private void HandleControllerChanged()
         {
             this.CreateCommands();
-            // Old controller subscriptions, with those on its subject and state, are dropped first
-            // so a previous Controller can no longer drive this view model.
+            // Old controller subscriptions are dropped first so a previous Controller can no
+            // longer drive this view model.
             this._controllerSubscriptions?.Dispose();
-            this._aquisitionSourcesChangedSuscription?.Dispose();
-            this._subjectStateSubscription?.Dispose();
             this._controllerSubscriptions = new CompositeDisposable();
+            // A new Controller replaces the subject and state subscriptions below; without one,
+            // those on the previous Controller are dropped here.
             if (this.Controller == null)
             {
+                this._aquisitionSourcesChangedSuscription?.Dispose();
+                this._subjectStateSubscription?.Dispose();
                 this.IsRecording = false;
             }
 
