@@ -9,9 +9,9 @@ namespace QuickBuild.Workspace.AppMenu.Tools
     /// Starts the external camera configuration utility; any exception during start is reported as
     /// a generic error dialog.
     /// </summary>
-    internal class GigEConfiguratiorMenu : LocalizedMenuActionBase
+    internal class GigEConfiguratorMenu : LocalizedMenuActionBase
     {
-        public GigEConfiguratiorMenu(IExternalProcessExecutionService applicationExecutor, IApplicationUI appUI) : base(appUI)
+        public GigEConfiguratorMenu(IExternalProcessExecutionService applicationExecutor, IApplicationUI appUI) : base(appUI)
         {
             Path = "Tools|GigEConfig";
             ActionType = ActionType.Program;
