@@ -35,10 +35,9 @@ namespace QuickBuild.Workspace.Explorer.Views
         }
 
         /// <summary>
-        /// Despite its name, this handler is wired to MouseDoubleClick; a click count of two or
-        /// more runs the node's command and stops the event.
+        /// A click count of two or more runs the node's command and stops the event.
         /// </summary>
-        private void OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+        private void OnNodeMouseDoubleClick(object sender, MouseButtonEventArgs e)
         {
             if (e.ClickCount >= 2)
             {
