@@ -65,11 +65,11 @@ namespace QuickBuild.Workspace.Explorer
                 .Subscribe()
                 .DisposeWith(_disposables);
 
-            var sds = Children.ToObservableChangeSet();
+            var childChanges = Children.ToObservableChangeSet();
 
             // AutoRefresh on IsOrderedAscending re-sorts the children whenever this node's flag
             // flips. The comparer reads the flag live from this node.
-            sds.ObserveOn(scheduler ?? DispatcherScheduler.Current)
+            childChanges.ObserveOn(scheduler ?? DispatcherScheduler.Current)
                 .AutoRefresh(x => x.FilteredState)
                 .AutoRefresh(x => x.Name)
                 .AutoRefresh(@_ => IsOrderedAscending)
@@ -80,7 +80,7 @@ namespace QuickBuild.Workspace.Explorer
                 .DisposeWith(_disposables);
 
             // if an item's FilteredState changes that could effect outer nodes
-            sds.WhenAnyPropertyChanged(nameof(IExplorerNode.FilteredState))
+            childChanges.WhenAnyPropertyChanged(nameof(IExplorerNode.FilteredState))
                 .ObserveOn(scheduler ?? DispatcherScheduler.Current)
                 .Subscribe(e => DoFilter())
                 .DisposeWith(_disposables);
@@ -323,11 +323,11 @@ namespace QuickBuild.Workspace.Explorer
                 // subscription, which fires on the assignment, would skip storing the loaded
                 // value.
                 _wasNodeOrderingSettingLoaded = true;
-                var v = false;
-                // If the setting, its dictionary or the key is missing, v stays false and the node
-                // starts in creation order.
-                _settingsService.RestoreUserSetting<RootNodeOrderingInfo>(RootNodeOrderingInfoKey)?.RootNodeOrderings?.TryGetValue(_settingKey, out v);
-                IsOrderedAscending = v;
+                var isOrderedAscending = false;
+                // If the setting, its dictionary or the key is missing, isOrderedAscending stays
+                // false and the node starts in creation order.
+                _settingsService.RestoreUserSetting<RootNodeOrderingInfo>(RootNodeOrderingInfoKey)?.RootNodeOrderings?.TryGetValue(_settingKey, out isOrderedAscending);
+                IsOrderedAscending = isOrderedAscending;
             }
         }
 
@@ -369,8 +369,7 @@ namespace QuickBuild.Workspace.Explorer
                 _prevSearchTextWasEmpty = false;
             }
 
-            var ncst = Name?.Contains(SearchText, StringComparison.CurrentCultureIgnoreCase) == true;
-            NameContainsSearchText = ncst;
+            NameContainsSearchText = Name?.Contains(SearchText, StringComparison.CurrentCultureIgnoreCase) == true;
             if (NameContainsSearchText)
             {
                 FilteredState = FilteredState.In;

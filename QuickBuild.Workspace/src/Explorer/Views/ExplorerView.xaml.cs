@@ -43,8 +43,7 @@ namespace QuickBuild.Workspace.Explorer.Views
         /// </summary>
         private void TreeListBox_OnPreviewMouseUp(object sender, MouseButtonEventArgs e)
         {
-            var originalSource = (e.OriginalSource as DependencyObject);
-            var parentTreeListBoxItem = WpfTreeHelper.TryFindParentOrSelf<TreeListBoxItem>(originalSource);
+            var parentTreeListBoxItem = WpfTreeHelper.TryFindParentOrSelf<TreeListBoxItem>(e.OriginalSource as DependencyObject);
 
             if (parentTreeListBoxItem == null)
             {
