@@ -66,11 +66,11 @@ namespace QuickBuild.Prototyping.Controller.ImageDb
         public void RemoveDatabase(string databasePath)
         {
             // Matches case-insensitively, and every match is closed before it is removed.
-            var dbController = _dbControllers.Items.Where(x =>
+            var dbControllers = _dbControllers.Items.Where(x =>
                 string.Equals(x.Path, databasePath, StringComparison.InvariantCultureIgnoreCase));
 
-            dbController.ForEach(i=>i.Close());
-            _dbControllers.Remove(dbController);
+            dbControllers.ForEach(i=>i.Close());
+            _dbControllers.Remove(dbControllers);
         }
 
         public ReadOnlyObservableCollection<IImageDbController> Databases => _controllersView;

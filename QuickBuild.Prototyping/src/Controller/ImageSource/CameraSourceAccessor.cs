@@ -67,10 +67,9 @@ namespace QuickBuild.Prototyping.Controller.ImageSource
 
         private Task<IImage> AcquireTask()
         {
-            int triggerNumber;
             // Acquire runs on a pool thread, and the continuation stores the image and raises
             // NewImage off the caller's thread.
-            return Task.Run(() => AcqFifo.Acquire(out triggerNumber)).ContinueWith(t =>
+            return Task.Run(() => AcqFifo.Acquire(out _)).ContinueWith(t =>
             {
                 _lastImage = t.Result;
                 NewImage?.Invoke(this, EventArgs.Empty);
@@ -80,9 +79,7 @@ namespace QuickBuild.Prototyping.Controller.ImageSource
 
         private Task<IImage> CompleteAcquireTask()
         {
-            int ticket;
-            int triggerNumber;
-            return Task.Run(() => AcqFifo!.CompleteAcquire(-1, out ticket, out triggerNumber))
+            return Task.Run(() => AcqFifo.CompleteAcquire(-1, out _, out _))
                 .ContinueWith(
                     t =>
                     {

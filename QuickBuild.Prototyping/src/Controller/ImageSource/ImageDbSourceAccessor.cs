@@ -11,14 +11,14 @@ namespace QuickBuild.Prototyping.Controller.ImageSource
     /// </summary>
     public class ImageDbSourceAccessor : IImageSourceAccess
     {
-        private readonly IImageDbService _imageDb;
+        private readonly IImageDbService _imageDbService;
         private readonly Guid _databaseId;
         private readonly int _streamIndex;
         private int _currentImageIndex;
 
         public ImageDbSourceAccessor(IImageDbService dbService, Guid databaseId, int streamIndex)
         {
-            _imageDb = dbService;
+            _imageDbService = dbService;
             _databaseId = databaseId;
             _streamIndex = streamIndex;
         }
@@ -38,18 +38,18 @@ namespace QuickBuild.Prototyping.Controller.ImageSource
         private IImageDbController GetDb()
         {
             // First throws if the database is no longer listed.
-            return _imageDb.Databases.First(x => x.Id == _databaseId);
+            return _imageDbService.Databases.First(x => x.Id == _databaseId);
         }
 
         private void MoveIndex(int change)
         {
             // Holds the last valid index. With FrameCount 5 it is 4, and stepping on from 4
             // returns to 0.
-            var imageCount = GetDb().Info.FrameCount - 1;
+            var lastIndex = GetDb().Info.FrameCount - 1;
 
             _currentImageIndex += change;
 
-            if (_currentImageIndex > imageCount)
+            if (_currentImageIndex > lastIndex)
             {
                 _currentImageIndex = 0;
             }
@@ -57,7 +57,7 @@ namespace QuickBuild.Prototyping.Controller.ImageSource
             // Reached only on a backward step. Stepping -1 from 0 gives the last index.
             if (_currentImageIndex < 0)
             {
-                _currentImageIndex = imageCount;
+                _currentImageIndex = lastIndex;
             }
         }
     }

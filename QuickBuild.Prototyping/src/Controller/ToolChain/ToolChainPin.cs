@@ -24,10 +24,10 @@ namespace QuickBuild.Prototyping.Controller.ToolChain
 
         private void ToolPin_Changed(object sender, ChangedEventArgs e)
         {
-            var ice = (ToolPin)sender;
-            if (ice.Name != Name)
+            var toolPin = (ToolPin)sender;
+            if (toolPin.Name != Name)
             {
-                Name = ice.Name;
+                Name = toolPin.Name;
             }
         }
 

@@ -118,10 +118,8 @@ namespace QuickBuild.Prototyping.Controller.ToolChain
                 var toolChain = new ToolChainController(this, LoadToolChain(config.ToolChainType, toolChainFilename), config.Name,
                     new Guid(config.Id), _imageSourceProvider, config.FilmstripSource);
 
-                foreach (var (x, y) in config.Sources)
+                foreach (var (inputFrame, sourceData) in config.Sources)
                 {
-                    var inputFrame = x;
-                    var sourceData = y;
                     toolChain.SetImageSource(inputFrame, sourceData.SourceId);
                 }
 
@@ -149,9 +147,9 @@ namespace QuickBuild.Prototyping.Controller.ToolChain
 
         public void Save(string workspacePath)
         {
-            var t = _toolChainControllers.Select(x => x.Save(workspacePath)).ToArray();
+            var records = _toolChainControllers.Select(x => x.Save(workspacePath)).ToArray();
             // The records are written as one indented JSON array, the shape Load deserializes.
-            var saveData = JsonSerializer.Serialize(t, new JsonSerializerOptions() { WriteIndented = true });
+            var saveData = JsonSerializer.Serialize(records, new JsonSerializerOptions() { WriteIndented = true });
             var configPath = GetConfigPath(workspacePath);
             File.WriteAllText(configPath, saveData);
         }
