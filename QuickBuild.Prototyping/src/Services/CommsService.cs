@@ -61,12 +61,12 @@ namespace QuickBuild.Prototyping.Services
             {
                 try
                 {
-                    var c = new CommCardReadOnlyCollection();
+                    var commCards = new CommCardReadOnlyCollection();
                     // With no cards nothing is set and ErrorConstants keeps its default value.
-                    if (c.Count > 0)
+                    if (commCards.Count > 0)
                     {
                         // Only the first card is used.
-                        _commCard = c[0];
+                        _commCard = commCards[0];
                         // Reuses the card's active discrete I/O if present, otherwise creates one.
                         _dio = _commCard.DiscreteIOAccess.GetActiveDiscreteIO() ?? _commCard?.DiscreteIOAccess.CreateDiscreteIO();
                         _cardInitialized = true;

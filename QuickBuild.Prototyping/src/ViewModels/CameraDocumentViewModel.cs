@@ -72,8 +72,7 @@ namespace QuickBuild.Prototyping.ViewModels
             {
                 try
                 {
-                    int dummyIndex;
-                    LastAcquisition = acqFifo.Acquire(out dummyIndex);
+                    LastAcquisition = acqFifo.Acquire(out _);
                 }
                 catch (Exception exception)
                 {
@@ -81,10 +80,10 @@ namespace QuickBuild.Prototyping.ViewModels
                 }
             }
 
-            var subjectDisposable = CreateNewSubject()?.DisposeWith(_disposables);
-            if (subjectDisposable != null)
+            var subject = CreateNewSubject()?.DisposeWith(_disposables);
+            if (subject != null)
             {
-                subjectDisposable.StateChanged += CameraFilmstripSubjectOnStateChanged;
+                subject.StateChanged += CameraFilmstripSubjectOnStateChanged;
             }
 
             _cameraInfo.WhenPropertyChanged(ci => ci.Name)
@@ -93,7 +92,7 @@ namespace QuickBuild.Prototyping.ViewModels
 
             // This must exist before the database subscription and the FilmstripSource assignment
             // below, because both use Controller. Subject is null when there is no AcqFifo.
-            Controller = new Cognex.Filmstrip.Controller(new ImageDbFilmstripFactory()) { Subject = subjectDisposable }.DisposeWith(_disposables);
+            Controller = new Cognex.Filmstrip.Controller(new ImageDbFilmstripFactory()) { Subject = subject }.DisposeWith(_disposables);
 
             var command = ReactiveCommand.CreateFromTask(async _ => { await _cameraSourceAccessor.NextImageAsync(); });
             // Handling ThrownExceptions keeps a failed acquisition from reaching ReactiveUI's

@@ -51,9 +51,9 @@ namespace QuickBuild.Prototyping.ViewModels
           continue;
         }
 
-        var pageToolBlock = (Cognex.Vision.Framework.ToolBlock) parent;
-        toolBlockId = $"{pageToolBlock.Name}.{toolBlockId}";
-        parent      = pageToolBlock.Parent;
+        var parentToolBlock = (Cognex.Vision.Framework.ToolBlock) parent;
+        toolBlockId = $"{parentToolBlock.Name}.{toolBlockId}";
+        parent      = parentToolBlock.Parent;
       }
       return toolBlockId;
     }

@@ -56,7 +56,7 @@ namespace QuickBuild.Prototyping.ViewModels
 
             // Each chain added to the service is wrapped in a node. When a chain is removed from
             // the service, its node is removed too.
-            var toolBlocksObservable = _toolChainService.ToolChains.ToObservableChangeSet().Transform(x => CreateDBNode(x));
+            var toolBlocksObservable = _toolChainService.ToolChains.ToObservableChangeSet().Transform(x => CreateToolBlockNode(x));
             // Children change on the injected scheduler. Without one they change on the dispatcher
             // of the thread that builds this node, so the tree is only touched there.
             toolBlocksObservable.ObserveOn(scheduler ?? DispatcherScheduler.Current).ActOnEveryObject(AddChild, RemoveChild);
@@ -74,7 +74,7 @@ namespace QuickBuild.Prototyping.ViewModels
             get { return 3; }
         }
 
-        private IExplorerNode CreateDBNode(IToolChainController tc)
+        private IExplorerNode CreateToolBlockNode(IToolChainController tc)
         {
             // Creating any child expands the root, so a newly added chain is visible straight
             // away.
@@ -107,7 +107,7 @@ namespace QuickBuild.Prototyping.ViewModels
 
         /// <summary>
         /// The chain's open document is closed before the base removes the node. The cast expects
-        /// every child to be a ToolBlockNode, as CreateDBNode makes.
+        /// every child to be a ToolBlockNode, as CreateToolBlockNode makes.
         /// </summary>
         protected override void OnRemovingChild(IExplorerNode node)
         {
