@@ -19,7 +19,7 @@ namespace QuickBuild.Prototyping.ViewModels
         {
             Name = Properties.Resources.DioDeviceNodeDisplayName;
             Icon = ImageLoader.LoadImage("InputOutput_20x.png");
-            Execute = (ICommand) ReactiveCommand.Create(() =>
+            Execute = ReactiveCommand.Create(() =>
             {
                 // Availability is checked first; the error constants are only read when digital
                 // I/O is unavailable.

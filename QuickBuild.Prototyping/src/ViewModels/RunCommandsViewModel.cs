@@ -8,7 +8,6 @@ using QuickBuild.Prototyping.Properties;
 using QuickBuild.Services.Utils; 
 using ReactiveUI; 
 using ReactiveUI.SourceGenerators; 
-using A = System.Reactive.Linq.Observable;
 namespace QuickBuild.Prototyping.ViewModels {
     /// <summary>
     /// Shows exactly one of three run buttons at a time, driven by the selected command and by the

@@ -6,7 +6,6 @@ using QuickBuild.Prototyping.Properties;
 using QuickBuild.Services; 
 using ReactiveUI; 
 using ReactiveUI.SourceGenerators; 
-using A = System.Reactive.Linq.Observable;
 namespace QuickBuild.Prototyping.ViewModels {
     /// <summary>
     /// Shared export, so one instance, and one pending or initialized state, serves all importers.

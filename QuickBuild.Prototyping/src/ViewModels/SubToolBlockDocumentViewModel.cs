@@ -16,7 +16,6 @@ using QuickBuild.Services;
 using QuickBuild.Services.Utils; 
 using ReactiveUI; 
 using ReactiveUI.SourceGenerators; 
-using A = System.Reactive.Linq.Observable;
 namespace QuickBuild.Prototyping.ViewModels {
     /// <summary>
     /// A dockable document for a nested tool block. It follows the controller's continuous state
@@ -40,7 +39,7 @@ namespace QuickBuild.Prototyping.ViewModels {
         /// <summary>
         /// The scheduler is kept only so documents opened from this one receive the same scheduler.
         /// </summary>
-        public SubToolBlockDocumentViewModel(IApplicationUI appUI, ToolBlock toolBlock, IToolChainController toolChainController, IScheduler scheduler = null) : base((IDocumentController)null) {
+        public SubToolBlockDocumentViewModel(IApplicationUI appUI, ToolBlock toolBlock, IToolChainController toolChainController, IScheduler scheduler = null) : base(null) {
             _applicationUI = appUI;
             _scheduler = scheduler;
             _toolBlock = toolBlock;
@@ -188,8 +187,8 @@ namespace QuickBuild.Prototyping.ViewModels {
         public void OnOpenTool(object sender, OpenToolEventArgs e) {
             // Only nested tool blocks open as documents. Other tools are left unhandled for
             // another handler to pick up.
-            if(e.Tool as ToolBlock != null) {
-                _applicationUI.Documents.AddDocument(new SubToolBlockDocumentViewModel(_applicationUI, (ToolBlock)e.Tool, _toolChainController, _scheduler));
+            if(e.Tool is ToolBlock toolBlock) {
+                _applicationUI.Documents.AddDocument(new SubToolBlockDocumentViewModel(_applicationUI, toolBlock, _toolChainController, _scheduler));
                 e.Handled = true;
             }
         }
