@@ -35,10 +35,10 @@ namespace QuickBuild.Prototyping.Views
     }
 
     /// <summary>
-    /// Despite the name, this handles any button; ClickCount 2 or more runs the node's command, and
-    /// null checks allow a missing view model or command.
+    /// Any button counts; ClickCount 2 or more runs the node's command, and null checks allow a
+    /// missing view model or command.
     /// </summary>
-    private void OnPreviewMouseLeftButtonDown(object sender, MouseButtonEventArgs e)
+    private void OnNodePreviewMouseDown(object sender, MouseButtonEventArgs e)
     {
       if (e.ClickCount >= 2)
         ViewModel?.Execute?.Execute(null);

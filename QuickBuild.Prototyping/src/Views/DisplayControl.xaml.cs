@@ -89,13 +89,13 @@ namespace QuickBuild.Prototyping.Views
     public static readonly DependencyProperty ImageProperty = DependencyProperty.Register("Image", typeof(IImage), typeof(DisplayControl), new PropertyMetadata(null, ImagePropertyCallback));
 
     // Register the horizontal scroll bar as a WPF XAML compliant property (i.e. this now becomes an attribute of this object in the XAML).  Default is false.
-    public static readonly DependencyProperty HorizontalScrollBarProperty = DependencyProperty.Register("HorizontalScrollBar", typeof(bool), typeof(DisplayControl), new PropertyMetadata(false, HorizontalToolBarPropertyCallback));
+    public static readonly DependencyProperty HorizontalScrollBarProperty = DependencyProperty.Register("HorizontalScrollBar", typeof(bool), typeof(DisplayControl), new PropertyMetadata(false, HorizontalScrollBarPropertyChangedCallback));
 
     // Register the vertical scroll bar as a WPF XAML compliant property (i.e. this now becomes an attribute of this object in the XAML).  Default is false.
     public static readonly DependencyProperty VerticalScrollBarProperty = DependencyProperty.Register("VerticalScrollBar", typeof(bool), typeof(DisplayControl), new PropertyMetadata(false, VerticalScrollBarPropertyChangedCallback));
 
     // Register the popup menu as a WPF XAML compliant property (i.e. this now becomes an attribute of this object in the XAML).  Default is false.
-    public static readonly DependencyProperty PopupMenuProperty = DependencyProperty.Register("PopupMenu", typeof(bool), typeof(DisplayControl), new PropertyMetadata(false, PropertyChangedCallback));
+    public static readonly DependencyProperty PopupMenuProperty = DependencyProperty.Register("PopupMenu", typeof(bool), typeof(DisplayControl), new PropertyMetadata(false, PopupMenuPropertyChangedCallback));
     #endregion Dependency Property Declaration
 
     #region Callbacks to keep the Dependency Property and the private member variables in synch
@@ -111,10 +111,7 @@ namespace QuickBuild.Prototyping.Views
       ((DisplayControl)d).DisplayImage((IImage)e.NewValue);
     }
 
-    /// <summary>
-    /// Despite its name, this sets the horizontal scroll bar, not a tool bar.
-    /// </summary>
-    private static void HorizontalToolBarPropertyCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    private static void HorizontalScrollBarPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       // update the setting for the display
       ((DisplayControl)d)._display.HorizontalScrollBar = (bool)e.NewValue;
@@ -129,7 +126,7 @@ namespace QuickBuild.Prototyping.Views
     /// <summary>
     /// Keeps PopupMenu in step with the hosted display's popup menu setting.
     /// </summary>
-    private static void PropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
+    private static void PopupMenuPropertyChangedCallback(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
       // update the setting for the display
       ((DisplayControl)d)._display.PopupMenu = (bool)e.NewValue;

@@ -63,9 +63,9 @@ namespace QuickBuild.Prototyping.Views
     /// </summary>
     private static void OnControllerChanged(DependencyObject d, DependencyPropertyChangedEventArgs e)
     {
-      if (d is PlaybackToolBar playbackToolStrip && e.NewValue is Controller controller)
+      if (d is PlaybackToolBar toolbar && e.NewValue is Controller controller)
       {
-        playbackToolStrip._viewModel.Controller = controller;
+        toolbar._viewModel.Controller = controller;
       }
     }
     #endregion Dependency property handling
